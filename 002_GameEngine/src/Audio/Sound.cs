@@ -1,0 +1,85 @@
+using RawResources.Models.Resources;
+using Silk.NET.OpenAL;
+using System;
+using System.Collections.Generic;
+
+namespace GameEngine.Audio
+{
+    /// <summary>
+    /// One OpenAL buffer shared by one or more sources, so the same sound can overlap itself.
+    /// </summary>
+    public class Sound : IDisposable
+    {
+        private uint buffer;
+        private List<uint> sources;
+        private int currentSourceIndex;
+
+        public Sound(SoundDefinition soundDefinition, uint buffer, uint source)
+        {
+            Key = soundDefinition.Key;
+            IsLooped = soundDefinition.IsLooped;
+
+            this.buffer = buffer;
+            sources = new List<uint>() { source };
+            currentSourceIndex = 0;
+        }
+
+        public int Key { get; private set; }
+        public bool IsLooped { get; private set; }
+
+        public void Dispose()
+        {
+            for (int i = 0; i < sources.Count; i++)
+            {
+                uint source = sources[i];
+                AL.GetApi().DeleteSource(source);
+            }
+
+            AL.GetApi().DeleteBuffer(buffer);
+        }
+
+        /// <summary>
+        /// Looping sounds always reuse one source. A one-shot that is still playing gets a fresh
+        /// source, so earlier plays finish instead of restarting; sources are kept until Dispose.
+        /// </summary>
+        public void Play()
+        {
+            if (IsLooped)
+            {
+                AL.GetApi().SetSourceProperty(sources[currentSourceIndex], SourceBoolean.Looping, true);
+            }
+            else if (IsPlaying())
+            {
+                uint source = AL.GetApi().GenSource();
+                AL.GetApi().SetSourceProperty(source, SourceInteger.Buffer, buffer);
+                sources.Add(source);
+                currentSourceIndex++;
+            }
+
+            AL.GetApi().SourcePlay(sources[currentSourceIndex]);
+        }
+
+        /// <summary>
+        /// Stops only the newest source; earlier overlapping plays keep running.
+        /// </summary>
+        public void Stop()
+        {
+            AL.GetApi().SourceStop(sources[currentSourceIndex]);
+        }
+
+        public bool IsPlaying()
+        {
+            for (int i = 0; i < sources.Count; i++)
+            {
+                uint source = sources[i];
+                AL.GetApi().GetSourceProperty(source, GetSourceInteger.SourceState, out int state);
+                if (state == 0x1012)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GameEngine.Input
+{
+    /// <summary>
+    /// Gaming or UI handling of the mouse.
+    /// </summary>
+    public enum MouseMode
+    {
+        Gaming,
+        UI
+    }
+}
