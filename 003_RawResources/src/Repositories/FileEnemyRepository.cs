@@ -126,7 +126,7 @@ namespace RawResources.Repositories
                     Depth = int.Parse(lineContents[6]),
                     Damage = int.Parse(lineContents[7]),
                     PickupKey = int.Parse(lineContents[8]),
-                    DropRate = int.Parse(lineContents[9]),
+                    DropRate = float.Parse(lineContents[9]),
                     EnemyType = Enum.Parse<EnemyTypes>(lineContents[10])
                 };
                 // A key already seen in the file makes Add throw.
