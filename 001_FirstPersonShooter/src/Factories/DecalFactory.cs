@@ -41,7 +41,7 @@ namespace FirstPersonShooter.Factories
             var tickLimit = GetTickLimit(decalType);
             var vertices = this.GetPoints(intersectionPoint, normal);
             var lights = new List<Light>();
-            var quad = new Quad(vertices, texture, lights, shouldNormalsRecalculate: false, isUnlitByLight: false)
+            var quad = new Quad(vertices, texture, lights, usesLighting: false, sizeToTexture: false)
             {
                 Priority = 2.0f,
             };

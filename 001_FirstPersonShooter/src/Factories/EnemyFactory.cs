@@ -38,11 +38,11 @@ namespace FirstPersonShooter.Factories
                 {
                     enemyBehaviour = new BulletTurretEnemyBehaviour();
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.FireballTurret)
+                else if (enemyDefinition.EnemyType == EnemyTypes.FireBallTurret)
                 {
                     enemyBehaviour = new FireBallTurretEnemyBehaviour();
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.MeleeZombie)
+                else if (enemyDefinition.EnemyType == EnemyTypes.ZombieMelee)
                 {
                     enemyBehaviour = new ZombieMeleeEnemyBehaviour();
                 }
@@ -54,31 +54,31 @@ namespace FirstPersonShooter.Factories
                 {
                     enemyBehaviour = new ExplosiveBarrelBehaviour();
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.SuperMeleeZombie)
+                else if (enemyDefinition.EnemyType == EnemyTypes.FastMovingSlowAttackingMelee)
                 {
                     enemyBehaviour = new ZombieMeleeEnemyBehaviour(90, 6);
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.FastMeleeZombie)
+                else if (enemyDefinition.EnemyType == EnemyTypes.SlowMovingFastAttackingMelee)
                 {
                     enemyBehaviour = new ZombieMeleeEnemyBehaviour(45, 3);
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.FastSuperMeleeZombie)
+                else if (enemyDefinition.EnemyType == EnemyTypes.FastMovingFastAttackingMelee)
                 {
                     enemyBehaviour = new ZombieMeleeEnemyBehaviour(45, 6);
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.MeleeSeekerFiveShots)
+                else if (enemyDefinition.EnemyType == EnemyTypes.SeekerLaser)
                 {
                     enemyBehaviour = new SeekerLaserEnemyBehaviour(45, 3);
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.FireBallSeeker)
+                else if (enemyDefinition.EnemyType == EnemyTypes.SeekerRangedFireBall)
                 {
                     enemyBehaviour = new SeekerRangedFireBallEnemyBehaviour();
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.LaserRoamingSoldier)
+                else if (enemyDefinition.EnemyType == EnemyTypes.RoamingLaser)
                 {
                     enemyBehaviour = new RoamingLaserEnemyBehaviour();
                 }
-                else if (enemyDefinition.EnemyType == EnemyTypes.MidRangedLightningBallTurret)
+                else if (enemyDefinition.EnemyType == EnemyTypes.SeekerMidRangedLightningBall)
                 {
                     enemyBehaviour = new SeekerMidRangedLightningBallEnemyBehaviour();
                 }

@@ -72,13 +72,13 @@ namespace FirstPersonShooter.Factories
 
 			foreach (NodeDefinition nodeDefinition in levelDefinition.Nodes)
 			{
-				if (nodeDefinition.NodeType == NodeTypes.PlayerSpawn)
+				if (nodeDefinition.NodeType == NodeTypes.StartPoint)
 				{
 					// With several player spawn nodes, the last one in the list sets the start
 					// position.
 					level.StartPosition = nodeDefinition.Position;
 				}
-				else if (nodeDefinition.NodeType == NodeTypes.WorldNode)
+				else if (nodeDefinition.NodeType == NodeTypes.TeleportationPoint)
 				{
 					// World nodes build no runtime object.
 					continue;
@@ -91,7 +91,7 @@ namespace FirstPersonShooter.Factories
 						level.Pickups.Add(pickup);
 					}
 				}
-				else if (nodeDefinition.NodeType == NodeTypes.EnemySpawn)
+				else if (nodeDefinition.NodeType == NodeTypes.Enemy)
 				{
 					Enemy? enemy = enemyFactory.GetEnemy(nodeDefinition.ChoiceKey, nodeDefinition.Position);
 					if (enemy != null)
@@ -99,7 +99,7 @@ namespace FirstPersonShooter.Factories
 						level.Enemies.Add(enemy);
 					}
 				}
-				else if (nodeDefinition.NodeType == NodeTypes.TextPoint)
+				else if (nodeDefinition.NodeType == NodeTypes.Text)
 				{
 					TextPoint textPoint = new TextPoint(nodeDefinition.Position, nodeDefinition.Text);
 					level.TextPoints.Add(textPoint);
@@ -193,7 +193,7 @@ namespace FirstPersonShooter.Factories
 							{
 								TargetLevelKey = geometryDefinition.TeleportTargetLevelKey,
 								TargetPosition = targetNode.Position,
-								IsVictory = (targetNode.NodeType == NodeTypes.Victory),
+								IsVictory = (targetNode.NodeType == NodeTypes.VictoryPoint),
 								Cube = cube
 							};
 							level.Teleporters.Add(teleporter);

@@ -63,7 +63,7 @@ namespace FirstPersonShooter.Logic
              
             // These branches are separate ifs, not else-ifs, so each shooting type must match at
             // most one branch or it would fire more than once.
-            if(shootingType == ShootingTypes.EggPlantLaunchExplodes)
+            if(shootingType == ShootingTypes.Gun_SingleShotAccurate)
             {
                 // The distance, noise factor, bounce count and timeout below are tuning values
                 // passed straight to Bullet; each branch sets its own.
@@ -78,7 +78,7 @@ namespace FirstPersonShooter.Logic
                 var bullet = new Bullet(shooter, origin, noisedDirection, distance, damage, bulletTexture, Array.Empty<Texture>(), amountOfBounces: 1, timeout: 120, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if (shootingType == ShootingTypes.MagicBallExplodes)
+            if (shootingType == ShootingTypes.BulletTurret)
             {
                 
                 float distance = 20;
@@ -90,7 +90,7 @@ namespace FirstPersonShooter.Logic
                 var bullet = new Bullet(shooter, origin, noisedDirection, distance, damage, bulletTexture, Array.Empty<Texture>(), amountOfBounces: 2, timeout: 120, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if (shootingType == ShootingTypes.EggPlantLaunchBounces)
+            if (shootingType == ShootingTypes.Gun_SingleShotLoose)
             {
                 float distance = 90;
 
@@ -101,21 +101,21 @@ namespace FirstPersonShooter.Logic
                 var bullet = new Bullet(shooter, origin, noisedDirection, distance, damage, bulletTexture, Array.Empty<Texture>(), amountOfBounces: 1, timeout: 120, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if (shootingType == ShootingTypes.Fist)
+            if (shootingType == ShootingTypes.Knife)
             {
                 // Fist has no noise and a timeout of 1, so it acts as a single short-range hit
                 // test rather than a flying projectile.
                 var bullet = new Bullet(shooter, origin, direction, 8f, damage, bulletTexture, Array.Empty<Texture>(), amountOfBounces: 1, timeout: 1, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if (shootingType == ShootingTypes.FireballExplodes)
+            if (shootingType == ShootingTypes.Rocket)
             {
                 float distance = 15;
                 // Only this type sets triggersAreaDamage to true.
                 var bullet = new Bullet(shooter, origin, direction, distance, damage, fireBallTexture, Array.Empty<Texture>(), amountOfBounces: 8, timeout: 120, triggersAreaDamage: true);
                 activeLevel.Bullets.Add(bullet);
             }
-            if(shootingType == ShootingTypes.ShotgunBounces)
+            if(shootingType == ShootingTypes.Gun_ShotgunSpread)
             {
                 float distance = 40;
 
@@ -132,7 +132,7 @@ namespace FirstPersonShooter.Logic
                     activeLevel.Bullets.Add(bullet);
                 }
             }
-            if (shootingType == ShootingTypes.LightningBallExplodes)
+            if (shootingType == ShootingTypes.FireBall_SingleShotSlowAccurate)
             {
                 float distance = 15;
 
@@ -144,7 +144,7 @@ namespace FirstPersonShooter.Logic
                 var bullet = new Bullet(shooter, origin, noisedDirection, distance, damage, fireBallTexture, Array.Empty<Texture>(), amountOfBounces: 8, timeout: 120, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if(shootingType == ShootingTypes.PhotonExplodes)
+            if(shootingType == ShootingTypes.Laser_SingleShotAccurate)
             {
                 float distance = 15;
 
@@ -156,7 +156,7 @@ namespace FirstPersonShooter.Logic
                 var bullet = new Bullet(shooter, origin, noisedDirection, distance, damage, redLaserTexture1, new Texture[] {redLaserTexture1, redLaserTexture1, redLaserTexture1, redLaserTexture1, redLaserTexture1, redLaserTexture1 }, amountOfBounces: 1, timeout: 120, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if(shootingType == ShootingTypes.YellowPlasmaExplodes)
+            if(shootingType == ShootingTypes.LightningBall_Accurate)
             {
                 float distance = 15;
 
@@ -166,7 +166,7 @@ namespace FirstPersonShooter.Logic
                 var bullet = new Bullet(shooter, origin, noisedDirection, distance, damage, lightningBallTexture, Array.Empty<Texture>(), amountOfBounces: 12, timeout: 120, triggersAreaDamage: false);
                 activeLevel.Bullets.Add(bullet);
             }
-            if(shootingType == ShootingTypes.GreenPlasmaExplodes)
+            if(shootingType == ShootingTypes.MagicBall_Accurate)
             {
                 float distance = 15;
 

@@ -31,7 +31,7 @@ namespace FirstPersonShooter.Logic
             var newGameState = new GameState(game) { Player = newPlayer };
             var levelChanger = new LevelChanger(game, newGameState);
 
-            levelChanger.ChangeToLevel(game.PlayerFactory.GetStartingLevel());
+            levelChanger.ChangeToLevel(game.PlayerFactory.GetStartingLevel(), null);
             return newGameState;
         }
 

@@ -80,7 +80,7 @@ public class Physics
             if (ArePositionsDifferentEnough(position, entity.Position))
             {
                 Cube cube = entity.GetCollisionCubeAtPosition(position);
-                CollisionItem? collisionItem = gameState.CollisionDetector.GetPassabilityCollisionDetectedWith(entity, cube);
+                object? collisionItem = gameState.CollisionDetector.GetPassabilityCollisionDetectedWith(entity, cube);
                 if (collisionItem == null) return position;
             }
         }

@@ -120,7 +120,7 @@ namespace FirstPersonShooter.Screen
         public void Activate()
         {
             // The menu needs a free cursor, while the game screen locks it.
-            this.game.InputDevice.SetMouseMode(MouseMode.FreeMouseWithReset);
+            this.game.InputDevice.SetMouseMode(MouseMode.UI);
 
             // The previous song is stopped before the field is replaced, otherwise it would keep
             // playing with nothing left holding it.

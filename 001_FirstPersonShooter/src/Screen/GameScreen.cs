@@ -27,7 +27,7 @@ namespace FirstPersonShooter.Screen
         public void Activate()
         {
             // Mouse locked to the center for game action
-            this.game.InputDevice.SetMouseMode(MouseMode.LockedMouse);
+            this.game.InputDevice.SetMouseMode(MouseMode.Gaming);
 
             // The state is read again on every activation, so a new game started from the prologue
             // replaces the one before, while returning from pause keeps the current one.

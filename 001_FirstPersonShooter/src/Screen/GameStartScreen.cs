@@ -140,7 +140,7 @@ namespace FirstPersonShooter.Screen
 
         public void Activate()
         {
-            this.game.InputDevice.SetMouseMode(MouseMode.FreeMouseWithReset);
+            this.game.InputDevice.SetMouseMode(MouseMode.UI);
 
             this.game.StopBackgroundMusic();
             this.game.BackgroundMusic = game.SoundManager.GetSoundByName("songs/game-start.wav");

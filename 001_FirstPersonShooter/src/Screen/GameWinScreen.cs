@@ -138,7 +138,7 @@ namespace FirstPersonShooter.Screen
 
         public void Activate()
         {
-            this.game.InputDevice.SetMouseMode(MouseMode.FreeMouseWithReset);
+            this.game.InputDevice.SetMouseMode(MouseMode.UI);
 
             this.game.StopBackgroundMusic();
             // The win song replaces whatever was playing, which is stopped first.

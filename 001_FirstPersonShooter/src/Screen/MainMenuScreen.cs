@@ -121,7 +121,7 @@ public class MainMenuScreen : IScreen
     {
         Init();
 
-        game.InputDevice.SetMouseMode(MouseMode.Normal);
+        game.InputDevice.SetMouseMode(MouseMode.UI);
 
         game.StopBackgroundMusic();
         game.BackgroundMusic = game.SoundManager.GetSoundByName("songs/title.wav");

@@ -151,21 +151,21 @@ public class BigBossEnemyBehaviour : EnemyBehaviour
             
             if (randomInt == 0)
             {
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.BossMagicGreen, enemy.Damage, shootingFrom, direction);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.MagicBall_Accurate, enemy.Damage, shootingFrom, direction);
                 
                 Sound? sound = game.SoundManager.GetSoundByName("sounds/spell-cast.wav");
                 sound?.Play();
             }
             else if (randomInt == 1)
             {
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.Fireball, enemy.Damage, shootingFrom, direction);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.FireBall_SingleShotSlowAccurate, enemy.Damage, shootingFrom, direction);
                 
                 Sound? sound = game.SoundManager.GetSoundByName("sounds/fire.wav");
                 sound?.Play();
             }
             else
             {
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.BossMagicYellow, enemy.Damage, shootingFrom, direction);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.LightningBall_Accurate, enemy.Damage, shootingFrom, direction);
                 
                 Sound? sound = game.SoundManager.GetSoundByName("sounds/smite.wav");
                 sound?.Play();

@@ -38,7 +38,7 @@ public class FireBallTurretEnemyBehaviour : EnemyBehaviour
             Vector3 direction = GetDirectionToPlayer(enemy, player);
             Vector3 shootingFrom = enemy.GetShootingOrigin(direction);
             
-            gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.Fireball, enemy.Damage, shootingFrom, direction);
+            gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.FireBall_SingleShotSlowAccurate, enemy.Damage, shootingFrom, direction);
             
             Sound? sound = game.SoundManager.GetSoundByName("sounds/fire.wav");
             sound?.Play();

@@ -38,7 +38,7 @@ public class MagicBallTurretEnemyBehaviour : EnemyBehaviour
             Vector3 direction = GetDirectionToPlayer(enemy, player);
             Vector3 shootingFrom = enemy.GetShootingOrigin(direction);
             
-            gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.BossMagicGreen, enemy.Damage, shootingFrom, direction);
+            gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.MagicBall_Accurate, enemy.Damage, shootingFrom, direction);
             
             Sound? sound = game.SoundManager.GetSoundByName("sounds/spell-cast.wav");
             sound?.Play();

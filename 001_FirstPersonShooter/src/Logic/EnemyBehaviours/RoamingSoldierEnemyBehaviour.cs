@@ -172,7 +172,7 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
                 {
                     var directionToPlayer = this.GetDirectionToPlayer(enemy, player);
                     var shootingOrigin = enemy.GetShootingOrigin(directionToPlayer);
-                    gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.Pistol, enemy.Damage, shootingOrigin, directionToPlayer);
+                    gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.Gun_SingleShotAccurate, enemy.Damage, shootingOrigin, directionToPlayer);
 
                     var sound = game.SoundManager.GetSoundByName("sounds/Gunshot-M4.wav");
                     // A missing sound file returns null, and the shot still happens silently.

@@ -134,7 +134,7 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
             {
                 var directionToPlayer = this.GetDirectionToPlayer(enemy, player);
                 var shootingOrigin = enemy.GetShootingOrigin(directionToPlayer);
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.TrueEnergyBeam, enemy.Damage, shootingOrigin, directionToPlayer);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.Laser_SingleShotAccurate, enemy.Damage, shootingOrigin, directionToPlayer);
                 var sound = game.SoundManager.GetSoundByName("sounds/laser.wav");
                 sound?.Play();
                 this.shootTicks = GetRandomTick(0, this.maxTicksBetweenShots / 3);

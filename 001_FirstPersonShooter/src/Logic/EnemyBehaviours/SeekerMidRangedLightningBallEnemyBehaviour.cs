@@ -129,7 +129,7 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
             {
                 var directionToPlayer = this.GetDirectionToPlayer(enemy, player);
                 var shootingOrigin = enemy.GetShootingOrigin(directionToPlayer);
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.EnemyLightningBall, enemy.Damage, shootingOrigin, directionToPlayer);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.LightningBall_Accurate, enemy.Damage, shootingOrigin, directionToPlayer);
 
                 var sound = game.SoundManager.GetSoundByName("sounds/smite.wav");
                 sound?.Play();

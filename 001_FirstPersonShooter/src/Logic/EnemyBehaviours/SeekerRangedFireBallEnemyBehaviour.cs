@@ -130,7 +130,7 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
             {
                 var directionToPlayer = this.GetDirectionToPlayer(enemy, player);
                 var shootingOrigin = enemy.GetShootingOrigin(directionToPlayer);
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.FireBall, enemy.Damage, shootingOrigin, directionToPlayer);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.FireBall_SingleShotSlowAccurate, enemy.Damage, shootingOrigin, directionToPlayer);
 
                 var sound = game.SoundManager.GetSoundByName("sounds/fire.wav");
                 sound?.Play();

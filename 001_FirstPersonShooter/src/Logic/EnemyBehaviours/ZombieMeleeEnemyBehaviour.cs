@@ -102,7 +102,7 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
             {
                 var directionToPlayer = this.GetDirectionToPlayer(enemy, player);
                 var shootingOrigin = enemy.GetShootingOrigin(directionToPlayer);
-                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.ZombieArm, enemy.Damage, shootingOrigin, directionToPlayer);
+                gameState.BulletLauncher.ShootWeapon(enemy, ShootingTypes.Knife, enemy.Damage, shootingOrigin, directionToPlayer);
             
                 var sound = game.SoundManager.GetSoundByName("sounds/zombie.wav");
                 sound?.Play();
