@@ -57,6 +57,15 @@ public sealed class GameFixture : IDisposable
 
     public void Do(Action<TestGame> step) => Do(game => { step(game); return true; });
 
+    /// <summary>Reads once an update until the reading is as expected (input sent from outside
+    /// reaches the window a few updates later), and hands back that reading.</summary>
+    public T Until<T>(Func<TestGame, T> read, Func<T, bool> expected)
+    {
+        T reading = Do(read);
+        for (int i = 0; i < 60 && !expected(reading); i++) { reading = Do(read); }
+        return reading;
+    }
+
     public void Dispose()
     {
         if (Game != null && thread.IsAlive)
