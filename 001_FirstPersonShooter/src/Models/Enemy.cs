@@ -74,14 +74,15 @@ namespace FirstPersonShooter.Models
         }
 
         /// <summary>
-        /// A point outside the enemy's own box along the direction, from the middle of its body.
+        /// A point outside the enemy's own box along the direction. The behaviours aim from
+        /// Position, so the point lies on that line; like the player's, it clears the box's diagonal
+        /// and half its width again.
         /// </summary>
         public Vector3 GetShootingOrigin(Vector3 direction)
         {
-            float clearance = MathF.Sqrt(this.Width * this.Width + this.depth * this.depth) + 1;
-            Vector3 middle = this.Position - new Vector3(0, 0, this.Height / 2);
+            float clearance = MathF.Sqrt(this.Width * this.Width + this.depth * this.depth) + this.Width + 1;
 
-            return middle + Vector3.Normalize(direction) * clearance;
+            return this.Position + Vector3.Normalize(direction) * clearance;
         }
     }
 }
