@@ -235,16 +235,17 @@ namespace FirstPersonShooter.Logic
             //Player Ammo
             foreach(var ammo in saveData.PlayerPlacement.AmmoAmounts)
             {
-                // Ammo is added onto whatever the factory player already starts with, not set to
-                // an exact amount.
-                player.Inventory.AddAmmo(ammo.AmmoTypeKey, ammo.Amount);
+                // The factory player already starts with some of every type, so only the
+                // difference to the saved amount is added.
+                player.Inventory.AddAmmo(ammo.AmmoTypeKey, ammo.Amount - player.Inventory.GetAmmo(ammo.AmmoTypeKey));
             }
             
             //Player Weapons
             foreach(var weapon in saveData.PlayerPlacement.Weapons)
             {
-                // Weapon keys the factory no longer knows are skipped silently.
-                var foundWeapon = game.WeaponFactory.GetWeapon(weapon.WeaponKey);
+                // A weapon the factory player already holds takes the saved clip; weapon keys the
+                // factory no longer knows are skipped silently.
+                var foundWeapon = player.Inventory.GetWeaponByKey(weapon.WeaponKey) ?? game.WeaponFactory.GetWeapon(weapon.WeaponKey);
                 if(foundWeapon != null)
                 {
                     foundWeapon.CurrentAmmo = weapon.CurrentAmmo;
