@@ -96,9 +96,11 @@ public sealed class TestGame : MyGame
         return Initialised;
     }
 
+    /// <summary>Runs the steps queued before this update began; a step queued meanwhile waits for
+    /// the next update.</summary>
     public override void Update()
     {
-        while (Steps.TryDequeue(out Action? step)) { step(); }
+        for (int count = Steps.Count; count > 0 && Steps.TryDequeue(out Action? step); count--) { step(); }
     }
 
     /// <summary>One of the program's own updates, with the input read from the devices.</summary>
