@@ -10,6 +10,12 @@ namespace GameEngine.Audio
     /// </summary>
     public class Sound : IDisposable
     {
+        /// <summary>
+        /// One binding for every sound: each AL.GetApi call builds a new one, which took
+        /// milliseconds on every play and every source checked.
+        /// </summary>
+        private static readonly AL al = AL.GetApi();
+
         private uint buffer;
         private List<uint> sources;
         private int currentSourceIndex;
@@ -32,10 +38,10 @@ namespace GameEngine.Audio
             for (int i = 0; i < sources.Count; i++)
             {
                 uint source = sources[i];
-                AL.GetApi().DeleteSource(source);
+                al.DeleteSource(source);
             }
 
-            AL.GetApi().DeleteBuffer(buffer);
+            al.DeleteBuffer(buffer);
         }
 
         /// <summary>
@@ -46,17 +52,17 @@ namespace GameEngine.Audio
         {
             if (IsLooped)
             {
-                AL.GetApi().SetSourceProperty(sources[currentSourceIndex], SourceBoolean.Looping, true);
+                al.SetSourceProperty(sources[currentSourceIndex], SourceBoolean.Looping, true);
             }
             else if (IsPlaying())
             {
-                uint source = AL.GetApi().GenSource();
-                AL.GetApi().SetSourceProperty(source, SourceInteger.Buffer, buffer);
+                uint source = al.GenSource();
+                al.SetSourceProperty(source, SourceInteger.Buffer, buffer);
                 sources.Add(source);
                 currentSourceIndex++;
             }
 
-            AL.GetApi().SourcePlay(sources[currentSourceIndex]);
+            al.SourcePlay(sources[currentSourceIndex]);
         }
 
         /// <summary>
@@ -64,7 +70,7 @@ namespace GameEngine.Audio
         /// </summary>
         public void Stop()
         {
-            AL.GetApi().SourceStop(sources[currentSourceIndex]);
+            al.SourceStop(sources[currentSourceIndex]);
         }
 
         public bool IsPlaying()
@@ -72,7 +78,7 @@ namespace GameEngine.Audio
             for (int i = 0; i < sources.Count; i++)
             {
                 uint source = sources[i];
-                AL.GetApi().GetSourceProperty(source, GetSourceInteger.SourceState, out int state);
+                al.GetSourceProperty(source, GetSourceInteger.SourceState, out int state);
                 if (state == 0x1012)
                 {
                     return true;
