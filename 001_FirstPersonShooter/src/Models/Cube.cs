@@ -11,14 +11,34 @@ namespace FirstPersonShooter.Models
     {
         public Vector3[] Points { get; private set; }
 
-        public float X1 => Points.Min(p => p.X);
-        public float X2 => Points.Max(p => p.X);
-        public float Y1 => Points.Min(p => p.Y);
-        public float Y2 => Points.Max(p => p.Y);
-        public float Z1 => Points.Min(p => p.Z);
-        public float Z2 => Points.Max(p => p.Z);
+        public float X1 => Least.X;
+        public float X2 => Greatest.X;
+        public float Y1 => Least.Y;
+        public float Y2 => Greatest.Y;
+        public float Z1 => Least.Z;
+        public float Z2 => Greatest.Z;
 
-        public Vector3 Centroid => new Vector3((X1 + X2) / 2, (Y1 + Y2) / 2, (Z1 + Z2) / 2);
+        public Vector3 Centroid => (Least + Greatest) / 2;
+
+        private Vector3 Least
+        {
+            get
+            {
+                Vector3 least = Points[0];
+                for (int i = 1; i < Points.Length; i++) { least = Vector3.Min(least, Points[i]); }
+                return least;
+            }
+        }
+
+        private Vector3 Greatest
+        {
+            get
+            {
+                Vector3 greatest = Points[0];
+                for (int i = 1; i < Points.Length; i++) { greatest = Vector3.Max(greatest, Points[i]); }
+                return greatest;
+            }
+        }
 
         public Cube()
         {
@@ -42,9 +62,13 @@ namespace FirstPersonShooter.Models
         /// </summary>
         public bool Intersects(Cube other)
         {
-            return X1 < other.X2 && X2 > other.X1
-                && Y1 < other.Y2 && Y2 > other.Y1
-                && Z1 < other.Z2 && Z2 > other.Z1;
+            Vector3 least = Least;
+            Vector3 greatest = Greatest;
+            Vector3 otherLeast = other.Least;
+            Vector3 otherGreatest = other.Greatest;
+            return least.X < otherGreatest.X && greatest.X > otherLeast.X
+                && least.Y < otherGreatest.Y && greatest.Y > otherLeast.Y
+                && least.Z < otherGreatest.Z && greatest.Z > otherLeast.Z;
         }
 
         /// <summary>
@@ -81,8 +105,8 @@ namespace FirstPersonShooter.Models
         /// </summary>
         private bool ClipSegment(Vector3 start, Vector3 end, out float enter, out int axis)
         {
-            Vector3 min = new Vector3(X1, Y1, Z1);
-            Vector3 max = new Vector3(X2, Y2, Z2);
+            Vector3 min = Least;
+            Vector3 max = Greatest;
             Vector3 direction = end - start;
             enter = 0;
             axis = -1;
