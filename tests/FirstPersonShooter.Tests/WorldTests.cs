@@ -91,6 +91,16 @@ public class WorldTests
             Assert.Empty(world.Level.Pickups);
             Assert.Equal(pistolAmmo + 12, player.Inventory.GetAmmo(1));
             Assert.Equal("Shotgun", player.ActiveWeapon.Name);
+
+            // After the weapon change pause, a slot key or the wheel switches the held weapon.
+            world.Update(game, new InputState { Weapon2 = true });
+            Assert.Equal("Shotgun", player.ActiveWeapon.Name);
+            world.Update(game, 10);
+            world.Update(game, new InputState { Weapon2 = true });
+            Assert.Equal("Pistol", player.ActiveWeapon.Name);
+            world.Update(game, 10);
+            world.Update(game, new InputState { NextWeapon = true });
+            Assert.Equal("Shotgun", player.ActiveWeapon.Name);
             Assert.True(player.Inventory.HasRedKey && player.Inventory.HasBlueKey && player.Inventory.HasGreenKey);
 
             player.Inventory.AddAmmo(1, 1000);
