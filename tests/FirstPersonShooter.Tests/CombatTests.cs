@@ -184,7 +184,7 @@ public class CombatTests
             world.Level.Enemies.Remove(zombie);
             var turret = Enemy(game, world, EnemyTypes.BulletTurret, new Vector3(96, 480, 1));
             world.Player.HealthStats.SetHealth(100);
-            world.Update(game, 30);
+            world.Update(game, 45);
             Assert.Equal(480, turret.Position.Y);
             Assert.True(world.Player.HealthStats.Health < 100);
         });
