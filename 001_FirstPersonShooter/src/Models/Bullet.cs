@@ -48,8 +48,6 @@ namespace FirstPersonShooter.Models
 
         public void Update(MyGame game, GameState gameState)
         {
-            if (!this.IsActive) { return; }
-
             Vector3 start = this.Position;
             Vector3 end = start + this.direction * this.distance;
 
