@@ -117,6 +117,13 @@ public class CombatTests
             world.Update(game, 8);
             Assert.Contains(world.Level.Effects, e => e.EffectType == EffectType.Explosion);
             Assert.Equal((10, 20, 30), (target.HealthStats.Health, near.HealthStats.Health, far.HealthStats.Health));
+
+            // A rocket that reaches nothing before its timeout explodes where its flight ends.
+            world.Level.Effects.Clear();
+            world.State.BulletLauncher.ShootWeapon(world.Player, ShootingTypes.Rocket, 10, origin, -Vector3.UnitX);
+            world.Update(game, 120);
+            Assert.Empty(world.Level.Bullets);
+            Assert.Contains(world.Level.Effects, e => e.EffectType == EffectType.Explosion && e.Position.X < -1500);
         });
     }
 

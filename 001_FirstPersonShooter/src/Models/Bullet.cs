@@ -61,9 +61,9 @@ namespace FirstPersonShooter.Models
             }
 
             this.ticks++;
-            if (this.ticks >= this.timeout)
+            if (this.IsActive && this.ticks >= this.timeout)
             {
-                this.IsActive = false;
+                End(game, gameState, this.Position);
             }
         }
 
