@@ -3,6 +3,8 @@ using System.Text.Json;
 using RawResources;
 using RawResources.Models.Items;
 using RawResources.Models.Levels;
+using RawResources.Models.Resources;
+using RawResources.Repositories;
 using Xunit;
 
 namespace FirstPersonShooter.Tests;
@@ -65,6 +67,18 @@ public class ContentFileTests : IDisposable
         manager.PickupRepository.AddContent(second);
         Assert.Equal(new[] { 0, 1 }, new[] { first.Key, second.Key });
         Assert.Empty(manager.WeaponRepository.GetAllContent());
+    }
+
+    [Fact]
+    public void AFontIsFoundByItsQuickNameOnceAddedAndNoLongerOnceRemoved()
+    {
+        var fonts = new FileFontRepository(Path.Combine(Shipped, "fonts.csv"));
+        var font = new FontDefinition { Filename = "fonts/other.ttf", QuickName = "other" };
+        fonts.AddContent(font);
+        Assert.Same(font, fonts.GetContentByQuickName("other"));
+        fonts.RemoveContent(font.Key);
+        Assert.Null(fonts.GetContentByQuickName("other"));
+        Assert.Single(fonts.GetAllContent());
     }
 
     [Fact]

@@ -95,16 +95,22 @@ namespace RawResources.Repositories
                 return;
             }
 
-            // The first line is always taken as the header, even if it holds data.
-            reader.ReadLine();      //  Skip the header line
-            string line = null;
-            string[] lineContents;
-            while ((line = reader.ReadLine()) != null)
+            try
             {
-                lineContents = line.Split('|');
-                LoadContent(lineContents);
+                // The first line is always taken as the header, even if it holds data.
+                reader.ReadLine();      //  Skip the header line
+                string line = null;
+                string[] lineContents;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    lineContents = line.Split('|');
+                    LoadContent(lineContents);
+                }
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
         }
 
         //  Key|Name|Health|TextureKey|Height|Width|Depth|Damage|PickupKey|DropRate|EnemyType

@@ -48,8 +48,7 @@ namespace RawResources.Repositories
         {
             if (contentsByKey.ContainsKey(key))
             {
-                // Only the key map and key list are updated here, so a removed font can still be
-                // found by its quick name.
+                contentsByQuickName.Remove(contentsByKey[key].QuickName);
                 contentsByKey.Remove(key);
                 keys.Remove(key);
             }
@@ -61,8 +60,9 @@ namespace RawResources.Repositories
             // 0, 1 and 5 the next is 6.
             int newKey = GetMaxKey() + 1;
             content.Key = newKey;
-            // Only the key map and key list are updated here, so an added font cannot be found by
-            // quick name until the file is saved and loaded again.
+            // A quick name already in use makes Add throw before anything is added, as a repeated
+            // quick name does when the file is loaded.
+            contentsByQuickName.Add(content.QuickName, content);
             contentsByKey.Add(newKey, content);
             keys.Add(newKey);
         }
@@ -111,16 +111,22 @@ namespace RawResources.Repositories
                 return;
             }
 
-            // The first line is always taken as the header, even if it holds data.
-            reader.ReadLine();      //  Skip the header line
-            string line;
-            string[] lineContents;
-            while ((line = reader.ReadLine()) != null)
+            try
             {
-                lineContents = line.Split('|');
-                LoadContent(lineContents);
+                // The first line is always taken as the header, even if it holds data.
+                reader.ReadLine();      //  Skip the header line
+                string line;
+                string[] lineContents;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    lineContents = line.Split('|');
+                    LoadContent(lineContents);
+                }
             }
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
         }
 
         //  Key|Filename|QuickName

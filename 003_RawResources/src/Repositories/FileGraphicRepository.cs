@@ -94,16 +94,22 @@ namespace RawResources.Repositories
                 return;
             }
 
-            // The first line is always taken as the header, even if it holds data.
-            reader.ReadLine();      //  Skip the header line
-            string line;
-            string[] lineContents;
-            while ((line = reader.ReadLine()) != null)
+            try
             {
-                lineContents = line.Split('|');
-                LoadContent(lineContents);
-            } 
-            reader.Close();
+                // The first line is always taken as the header, even if it holds data.
+                reader.ReadLine();      //  Skip the header line
+                string line;
+                string[] lineContents;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    lineContents = line.Split('|');
+                    LoadContent(lineContents);
+                } 
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
 
         private void LoadContent(string[] lineContents)

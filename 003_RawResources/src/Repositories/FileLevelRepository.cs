@@ -94,130 +94,135 @@ namespace RawResources.Repositories
                 return;
             }
 
-            string line = null;
-            string[] lineContents;
-            LevelDefinition currentLevel = null;
-            GeometryDefinition currentGeometry = null;
-            // Lines are handled in file order: each child line goes to the most recent "M" level,
-            // and each "P" or "Q" line goes to the most recent "G" geometry. Child lines seen
-            // before any parent are parsed and then dropped. Untagged lines are ignored.
-            while ((line = reader.ReadLine()) != null)
+            try
             {
-                lineContents = line.Split('|');
-                // The tag is checked together with its "|", so "P|" is never taken for part of
-                // another tag, and "AL|" never for "L|".
-                if (line.StartsWith("M|"))
+                string line = null;
+                string[] lineContents;
+                LevelDefinition currentLevel = null;
+                GeometryDefinition currentGeometry = null;
+                // Lines are handled in file order: each child line goes to the most recent "M" level,
+                // and each "P" or "Q" line goes to the most recent "G" geometry. Child lines seen
+                // before any parent are parsed and then dropped. Untagged lines are ignored.
+                while ((line = reader.ReadLine()) != null)
                 {
-                    //  This is a level, create a new level definition.
-                    currentLevel = new LevelDefinition
-                    { 
-                        Key = int.Parse(lineContents[1]),
-                        Name = lineContents[2],
-                        AmbientSoundKey = int.Parse(lineContents[3]),
-                        SkyBoxTextureKey = int.Parse(lineContents[4])
-                    };
-                    // A level key already seen in the file makes Add throw.
-                    contentsByKey.Add(currentLevel.Key, currentLevel);
-                    keys.Add(currentLevel.Key);
-                }
-                else if (line.StartsWith("N|"))
-                {
-                    //  This is a node, create a new node definition.
-                    NodeDefinition currentNode = new NodeDefinition
+                    lineContents = line.Split('|');
+                    // The tag is checked together with its "|", so "P|" is never taken for part of
+                    // another tag, and "AL|" never for "L|".
+                    if (line.StartsWith("M|"))
                     {
-                        Key = int.Parse(lineContents[1]),
-                        Position = new Vector3(float.Parse(lineContents[2]), float.Parse(lineContents[3]), float.Parse(lineContents[4])),
-                        NodeType = (NodeTypes)Enum.Parse(typeof(NodeTypes), lineContents[5]),
-                        ChoiceKey = int.Parse(lineContents[6]),
-                        Text = DecodeStringFromReading(lineContents[7]),
-                    };
-                    if (currentLevel != null)
-                    {
-                        currentLevel.Nodes.Add(currentNode);
+                        //  This is a level, create a new level definition.
+                        currentLevel = new LevelDefinition
+                        { 
+                            Key = int.Parse(lineContents[1]),
+                            Name = lineContents[2],
+                            AmbientSoundKey = int.Parse(lineContents[3]),
+                            SkyBoxTextureKey = int.Parse(lineContents[4])
+                        };
+                        // A level key already seen in the file makes Add throw.
+                        contentsByKey.Add(currentLevel.Key, currentLevel);
+                        keys.Add(currentLevel.Key);
                     }
-                }
-                else if (line.StartsWith("AL|"))
-                {
-                    //  This is an ambient light, create a light definition.
-                    if (currentLevel != null)
+                    else if (line.StartsWith("N|"))
                     {
-                        // Floats are parsed with the current culture, the same as they are written
-                        // in Save, so a file is only read back correctly under a culture with the
-                        // same decimal separator.
-                        currentLevel.AmbientLight.Color = new Vector3(float.Parse(lineContents[1]), float.Parse(lineContents[2]), float.Parse(lineContents[3]));
-                        currentLevel.AmbientLight.Brightness = float.Parse(lineContents[4]);
-                        currentLevel.AmbientLight.Position = new Vector3(float.Parse(lineContents[5]), float.Parse(lineContents[6]), float.Parse(lineContents[7]));
+                        //  This is a node, create a new node definition.
+                        NodeDefinition currentNode = new NodeDefinition
+                        {
+                            Key = int.Parse(lineContents[1]),
+                            Position = new Vector3(float.Parse(lineContents[2]), float.Parse(lineContents[3]), float.Parse(lineContents[4])),
+                            NodeType = (NodeTypes)Enum.Parse(typeof(NodeTypes), lineContents[5]),
+                            ChoiceKey = int.Parse(lineContents[6]),
+                            Text = DecodeStringFromReading(lineContents[7]),
+                        };
+                        if (currentLevel != null)
+                        {
+                            currentLevel.Nodes.Add(currentNode);
+                        }
                     }
-                }
-                else if (line.StartsWith("L|"))
-                {
-                    //  This is a light, create a new light.
-                    LightDefinition currentLight = new LightDefinition
+                    else if (line.StartsWith("AL|"))
                     {
-                        Key = int.Parse(lineContents[1]),
-                        Color = new Vector3(float.Parse(lineContents[2]), float.Parse(lineContents[3]), float.Parse(lineContents[4])),
-                        Brightness = float.Parse(lineContents[5]),
-                        Position = new Vector3(float.Parse(lineContents[6]), float.Parse(lineContents[7]), float.Parse(lineContents[8])),
-                    };
-                    if (currentLevel != null)
-                    {
-                        currentLevel.Lights.Add(currentLight);
+                        //  This is an ambient light, create a light definition.
+                        if (currentLevel != null)
+                        {
+                            // Floats are parsed with the current culture, the same as they are written
+                            // in Save, so a file is only read back correctly under a culture with the
+                            // same decimal separator.
+                            currentLevel.AmbientLight.Color = new Vector3(float.Parse(lineContents[1]), float.Parse(lineContents[2]), float.Parse(lineContents[3]));
+                            currentLevel.AmbientLight.Brightness = float.Parse(lineContents[4]);
+                            currentLevel.AmbientLight.Position = new Vector3(float.Parse(lineContents[5]), float.Parse(lineContents[6]), float.Parse(lineContents[7]));
+                        }
                     }
-                }
-                else if (line.StartsWith("G|"))
-                {
-                    //  This is geometry, create a new geometry definition.
-                    currentGeometry = new GeometryDefinition
+                    else if (line.StartsWith("L|"))
                     {
-                        BlocksCollision = bool.Parse(lineContents[1]),
-                        BlocksLight = bool.Parse(lineContents[2]),
-                        UsesLighting = bool.Parse(lineContents[3]),
-                        TextureKey = int.Parse(lineContents[4]),
-                        IsTeleporter = bool.Parse(lineContents[5]),
-                        TeleportTargetLevelKey = int.Parse(lineContents[6]),
-                        TeleportTargetNodeKey = int.Parse(lineContents[7]),
-                        IsDoor = bool.Parse(lineContents[8]),
-                        RequiresBlueKey = bool.Parse(lineContents[9]),
-                        RequiresGreenKey = bool.Parse(lineContents[10]),
-                        RequiresRedKey = bool.Parse(lineContents[11])
-                    };
-                    if (currentLevel != null)
-                    {
-                        currentLevel.Geometry.Add(currentGeometry);
+                        //  This is a light, create a new light.
+                        LightDefinition currentLight = new LightDefinition
+                        {
+                            Key = int.Parse(lineContents[1]),
+                            Color = new Vector3(float.Parse(lineContents[2]), float.Parse(lineContents[3]), float.Parse(lineContents[4])),
+                            Brightness = float.Parse(lineContents[5]),
+                            Position = new Vector3(float.Parse(lineContents[6]), float.Parse(lineContents[7]), float.Parse(lineContents[8])),
+                        };
+                        if (currentLevel != null)
+                        {
+                            currentLevel.Lights.Add(currentLight);
+                        }
                     }
-                }
-                else if (line.StartsWith("P|"))
-                {
-                    //  This is a point, create a new point.
-                    Vector3 vertexOne = new Vector3(float.Parse(lineContents[1]), float.Parse(lineContents[2]), float.Parse(lineContents[3]));
-                    // A "P" line holds only two corners. They are passed to the geometry rather
-                    // than stored as a quad.
-                    Vector3 vertexThree = new Vector3(float.Parse(lineContents[4]), float.Parse(lineContents[5]), float.Parse(lineContents[6]));
-                    if (currentGeometry != null)
+                    else if (line.StartsWith("G|"))
                     {
-                        currentGeometry.SetVertices(vertexOne, vertexThree);
+                        //  This is geometry, create a new geometry definition.
+                        currentGeometry = new GeometryDefinition
+                        {
+                            BlocksCollision = bool.Parse(lineContents[1]),
+                            BlocksLight = bool.Parse(lineContents[2]),
+                            UsesLighting = bool.Parse(lineContents[3]),
+                            TextureKey = int.Parse(lineContents[4]),
+                            IsTeleporter = bool.Parse(lineContents[5]),
+                            TeleportTargetLevelKey = int.Parse(lineContents[6]),
+                            TeleportTargetNodeKey = int.Parse(lineContents[7]),
+                            IsDoor = bool.Parse(lineContents[8]),
+                            RequiresBlueKey = bool.Parse(lineContents[9]),
+                            RequiresGreenKey = bool.Parse(lineContents[10]),
+                            RequiresRedKey = bool.Parse(lineContents[11])
+                        };
+                        if (currentLevel != null)
+                        {
+                            currentLevel.Geometry.Add(currentGeometry);
+                        }
                     }
+                    else if (line.StartsWith("P|"))
+                    {
+                        //  This is a point, create a new point.
+                        Vector3 vertexOne = new Vector3(float.Parse(lineContents[1]), float.Parse(lineContents[2]), float.Parse(lineContents[3]));
+                        // A "P" line holds only two corners. They are passed to the geometry rather
+                        // than stored as a quad.
+                        Vector3 vertexThree = new Vector3(float.Parse(lineContents[4]), float.Parse(lineContents[5]), float.Parse(lineContents[6]));
+                        if (currentGeometry != null)
+                        {
+                            currentGeometry.SetVertices(vertexOne, vertexThree);
+                        }
 
-                }
-                else if (line.StartsWith("Q|"))
-                {
-                    //  This is a quad, create a new quad definiton.
-                    QuadDefinition currentQuad = new QuadDefinition();
-                    currentQuad.Points[0] = new Vector3(float.Parse(lineContents[1]), float.Parse(lineContents[2]), float.Parse(lineContents[3]));
-                    currentQuad.Points[1] = new Vector3(float.Parse(lineContents[4]), float.Parse(lineContents[5]), float.Parse(lineContents[6]));
-                    currentQuad.Points[2] = new Vector3(float.Parse(lineContents[7]), float.Parse(lineContents[8]), float.Parse(lineContents[9]));
-                    currentQuad.Points[3] = new Vector3(float.Parse(lineContents[10]), float.Parse(lineContents[11]), float.Parse(lineContents[12]));
-                    // The last field carries the quad's light keys in whatever text form
-                    // LightKeysToString writes.
-                    currentQuad.AddLightKeysFromString(lineContents[13]);
-                    if (currentGeometry != null)
+                    }
+                    else if (line.StartsWith("Q|"))
                     {
-                        currentGeometry.Quads.Add(currentQuad);
+                        //  This is a quad, create a new quad definiton.
+                        QuadDefinition currentQuad = new QuadDefinition();
+                        currentQuad.Points[0] = new Vector3(float.Parse(lineContents[1]), float.Parse(lineContents[2]), float.Parse(lineContents[3]));
+                        currentQuad.Points[1] = new Vector3(float.Parse(lineContents[4]), float.Parse(lineContents[5]), float.Parse(lineContents[6]));
+                        currentQuad.Points[2] = new Vector3(float.Parse(lineContents[7]), float.Parse(lineContents[8]), float.Parse(lineContents[9]));
+                        currentQuad.Points[3] = new Vector3(float.Parse(lineContents[10]), float.Parse(lineContents[11]), float.Parse(lineContents[12]));
+                        // The last field carries the quad's light keys in whatever text form
+                        // LightKeysToString writes.
+                        currentQuad.AddLightKeysFromString(lineContents[13]);
+                        if (currentGeometry != null)
+                        {
+                            currentGeometry.Quads.Add(currentQuad);
+                        }
                     }
                 }
             }
-
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
         }
 
         public void Save(string filename)

@@ -92,16 +92,21 @@ public class FilePickupRepository : IRawContentRepository<PickupDefinition>
             return;
         }
 
-        // clear out first line (header)
-        sr.ReadLine();
-
-        while ((line = sr.ReadLine()) != null)
+        try
         {
-            string[] lineContents = line.Split('|');
-            LoadContent(lineContents);
-        }
+            // clear out first line (header)
+            sr.ReadLine();
 
-        sr.Close();
+            while ((line = sr.ReadLine()) != null)
+            {
+                string[] lineContents = line.Split('|');
+                LoadContent(lineContents);
+            }
+        }
+        finally
+        {
+            sr.Close();
+        }
     }
 
     private void LoadContent(string[] lineContents)

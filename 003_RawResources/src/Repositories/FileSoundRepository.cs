@@ -72,8 +72,8 @@ public class FileSoundRepository : IRawContentRepository<SoundDefinition>
     }
 
     /// <summary>
-    /// An open failure is reported to standard error and leaves the repository empty. A reader
-    /// opened here is not closed if a row throws.
+    /// An open failure is reported to standard error and leaves the repository empty. The reader
+    /// is closed even when a row throws.
     /// </summary>
     public void Load(string filename)
     {
@@ -89,16 +89,21 @@ public class FileSoundRepository : IRawContentRepository<SoundDefinition>
             return;
         }
 
-        // clear out first line (header)
-        sr.ReadLine();
-
-        while ((line = sr.ReadLine()) != null)
+        try
         {
-            string[] lineContents = line.Split('|');
-            LoadContent(lineContents);
-        }
+            // clear out first line (header)
+            sr.ReadLine();
 
-        sr.Close();
+            while ((line = sr.ReadLine()) != null)
+            {
+                string[] lineContents = line.Split('|');
+                LoadContent(lineContents);
+            }
+        }
+        finally
+        {
+            sr.Close();
+        }
     }
 
     private void LoadContent(string[] lineContents)

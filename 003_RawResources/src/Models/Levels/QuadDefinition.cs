@@ -47,7 +47,7 @@ public class QuadDefinition
     {
         if (rawLightKeys != "")
         {
-            IEnumerable<int> newLightKeys = rawLightKeys.Split(',').Select(i => int.Parse(i));
+            List<int> newLightKeys = rawLightKeys.Split(',').Select(i => int.Parse(i)).ToList();
             LightKeys.Clear();
             foreach (int key in newLightKeys)
             {
