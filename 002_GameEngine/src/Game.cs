@@ -121,21 +121,27 @@ namespace GameEngine
         /// </summary>
         private void MyWindow_Load()
         {
-            // Each device is initialized in turn and any failure returns before Init, leaving the
-            // game uninitialized while the window keeps running its update and render events.
+            // Each device is initialized in turn; a failure, or an Init that fails, closes the
+            // window before its update and render events run.
             if (!GraphicsDevice.Init(window))
             {
+                window.Close();
                 return;
             }
             if (!AudioDevice.Init())
             {
+                window.Close();
                 return;
             }
             if (!InputDevice.Init(window))
             {
+                window.Close();
                 return;
             }
-            Init();
+            if (!Init())
+            {
+                window.Close();
+            }
         }
 
         /// <summary>
@@ -168,8 +174,7 @@ namespace GameEngine
         /// <returns>Whether initialization was successful or not</returns>
         public virtual bool Init()
         {
-            // The result is ignored by the load handler, so returning false does not stop the
-            // game.
+            // Returning false closes the window.
             return true;
         }
 

@@ -49,7 +49,7 @@ namespace Silk.NET.Input
         public bool Pressed;
     }
 
-    public interface IInputContext
+    public interface IInputContext : IDisposable
     {
         IReadOnlyList<Keyboard> Keyboards { get; }
         IReadOnlyList<Mouse> Mice { get; }
@@ -77,6 +77,12 @@ namespace Silk.NET.Input
         {
             Keyboards = new[] { new Keyboard(window) };
             Mice = new[] { new Mouse(window) };
+        }
+
+        /// <summary>Unhooks the mice from the window; the window itself stays open.</summary>
+        public void Dispose()
+        {
+            foreach (Mouse mouse in Mice) { mouse.Unhook(); }
         }
     }
 
@@ -109,7 +115,15 @@ namespace Silk.NET.Input
                 wheels[0].Y += (float)y;
             };
             Glfw.SetScrollCallback(window.Handle, scrollCallback);
-            window.Updated += () => wheels[0] = new ScrollWheel();
+            window.Updated += ClearWheel;
+        }
+
+        private void ClearWheel() => wheels[0] = new ScrollWheel();
+
+        internal void Unhook()
+        {
+            Glfw.SetScrollCallback(window.Handle, null!);
+            window.Updated -= ClearWheel;
         }
 
         public Cursor Cursor { get; }

@@ -2,9 +2,11 @@ using System.Diagnostics;
 using System.Numerics;
 using System.Reflection;
 using FirstPersonShooter.Screen;
+using GameEngine.Audio;
 using GameEngine.Graphics;
 using GameEngine.Graphics.Models;
 using GameEngine.Support;
+using RawResources.Models.Resources;
 using Silk.NET.OpenGL;
 using Texture = GameEngine.Graphics.Texture;
 using Xunit;
@@ -85,7 +87,60 @@ public class EngineTests
                 // Unlit: the texture as it is. Lit: ambient 0.2 plus half the light, 50 of its 100 away.
                 Assert.InRange(PixelAt(gl, 640, 360)[0], lit ? 170 : 254, lit ? 187 : 255);
             }
+
+            // A camera away from the origin still looks along its direction, at the wall.
+            camera.Position = new Vector3(300, 0, 0);
+            device.StartDraw();
+            var moved = new Quads();
+            moved.Add(new Quad(wall, white, lights, false, false));
+            device.DrawQuadsWithCamera(camera, moved, ambient);
+            Assert.Equal(255, PixelAt(gl, 640, 360)[0]);
         });
+    }
+
+    /// <summary>A WAV with the extensible format's longer fmt chunk and a cue chunk before its
+    /// data loads, and its file is not held open afterwards.</summary>
+    [Fact]
+    public void SoundsLoadPastChunksTheyDoNotUseAndLeaveTheirFileFree()
+    {
+        string folder = Directory.CreateTempSubdirectory("sound").FullName + Path.DirectorySeparatorChar;
+        string file = Path.Combine(folder, "Content", "extensible.wav");
+        Directory.CreateDirectory(Path.GetDirectoryName(file)!);
+        using (var writer = new BinaryWriter(File.Create(file)))
+        {
+            writer.Write("RIFF"u8);
+            writer.Write(4 + 48 + 12 + 12);
+            writer.Write("WAVEfmt "u8);
+            writer.Write(40);
+            writer.Write((short)-2);
+            writer.Write((short)1);
+            writer.Write(22050);
+            writer.Write(44100);
+            writer.Write((short)2);
+            writer.Write((short)16);
+            writer.Write((short)22);
+            writer.Write(new byte[22]);
+            writer.Write("cue "u8);
+            writer.Write(4);
+            writer.Write(0);
+            writer.Write("data"u8);
+            writer.Write(4);
+            writer.Write(0);
+        }
+
+        var manager = new SoundManager(new AudioDevice(), folder);
+        var open = fixture.Do(_ =>
+        {
+            // No collection may close a forgotten handle before the open files are listed.
+            GC.TryStartNoGCRegion(64_000_000);
+            manager.Load(new[] { new SoundDefinition { Key = 1, Filename = "extensible.wav" } });
+            var files = Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget).ToList();
+            GC.EndNoGCRegion();
+            return files;
+        });
+        Assert.NotNull(manager.GetSoundByName("extensible.wav"));
+        Assert.DoesNotContain(file, open);
+        Directory.Delete(folder, true);
     }
 
     [Fact]

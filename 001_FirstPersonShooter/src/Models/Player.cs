@@ -382,10 +382,8 @@ namespace FirstPersonShooter.Models
             float dirZ = (float)Math.Sin(adjustedPitch);
 
             Vector3 viewDirection = Vector3.Normalize(new Vector3(dirX, dirY, dirZ));
-            // The camera Direction holds a look-at point 10 units ahead, not a unit vector.
-            Vector3 viewDirectionPush = this.ViewCamera.Position + (viewDirection * 10);
 
-            this.ViewCamera.Direction = viewDirectionPush;
+            this.ViewCamera.Direction = viewDirection;
         }
 
         public Cube GetCollisionCubeAtPosition(Vector3 point)

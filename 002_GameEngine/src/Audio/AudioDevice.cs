@@ -91,7 +91,8 @@ namespace GameEngine.Audio
 
         /// <summary>
         /// Sounds are released before the context is destroyed, since their sources and buffers
-        /// belong to it.
+        /// belong to it; the context is no longer current when it is destroyed, and the device is
+        /// closed last.
         /// </summary>
         public void Dispose()
         {
@@ -100,7 +101,9 @@ namespace GameEngine.Audio
                 Sounds[i].Dispose();
             }
 
+            ALContext.GetApi().MakeContextCurrent(null);
             ALContext.GetApi().DestroyContext(contextPtr);
+            ALContext.GetApi().CloseDevice(devicePtr);
         }
     }
 }

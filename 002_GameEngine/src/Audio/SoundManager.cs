@@ -92,13 +92,13 @@ namespace GameEngine.Audio
         }
 
         /// <summary>
-        /// Reads a RIFF WAVE file chunk by chunk until the data chunk. Unknown chunk ids are not
-        /// skipped, and a file without a data chunk ends in an end-of-stream exception.
+        /// Reads a RIFF WAVE file chunk by chunk until the data chunk, skipping the chunks it does
+        /// not use. A file without a data chunk ends in an end-of-stream exception.
         /// </summary>
         private RawWaveData LoadWaveFile(string filename)
         {
             RawWaveData rawData = new RawWaveData();
-            BinaryReader reader = new BinaryReader(new FileStream(filename, FileMode.Open));
+            using BinaryReader reader = new BinaryReader(new FileStream(filename, FileMode.Open));
 
             rawData.Signature = new string(reader.ReadChars(4));
             if (rawData.Signature != "RIFF")
@@ -131,11 +131,11 @@ namespace GameEngine.Audio
                     rawData.BlockAlignment = reader.ReadInt16();
                     rawData.BitsPerSample = reader.ReadInt16();
 
-                    // An 18-byte fmt chunk carries a two-byte extra size field, which is read past
-                    // to keep the stream aligned.
-                    if (chunkSize == 18)
+                    // A fmt chunk longer than these 16 bytes (18 with an extra size field, 40 in the
+                    // extensible format) is read past to keep the stream aligned.
+                    if (chunkSize > 16)
                     {
-                        reader.ReadInt16();
+                        reader.BaseStream.Seek(chunkSize - 16, SeekOrigin.Current);
                     }
                 }
                 else if (chunkId == "LIST")
@@ -150,6 +150,10 @@ namespace GameEngine.Audio
                 {
                     rawData.Data = reader.ReadBytes(chunkSize);
                     dataFound = true;
+                }
+                else
+                {
+                    reader.BaseStream.Seek(chunkSize, SeekOrigin.Current);
                 }
             }
 

@@ -80,7 +80,7 @@ namespace GameEngine.Graphics
             SixLabors.ImageSharp.Color color = SixLabors.ImageSharp.Color.FromRgb(r, g, b);
             PointF location = new PointF(0, 0);
 
-            var image = new Image<Rgba32>(width, height);
+            using var image = new Image<Rgba32>(width, height);
             image.Mutate(x => x.DrawText(text, font, color, location));
             // The image is flipped vertically so its first row is the bottom row, matching the
             // bottom-up texture layout.

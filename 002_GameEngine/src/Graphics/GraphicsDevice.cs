@@ -670,6 +670,7 @@ namespace GameEngine.Graphics
 			gl.DeleteBuffer(this.cbo);
 			gl.DeleteBuffer(this.tbo);
 			gl.DeleteVertexArray(this.vao);
+			gl.DeleteProgram(this.shader);
 
 			foreach (uint texture in this.textureHandles)
 			{

@@ -33,7 +33,7 @@ namespace GameEngine.Graphics
 
 			foreach (GraphicDefinition definition in definitions)
 			{
-				Image<Rgba32> image = Image.Load<Rgba32>(this.executingPath + $"Content{Path.DirectorySeparatorChar}{definition.Filename}");
+				using Image<Rgba32> image = Image.Load<Rgba32>(this.executingPath + $"Content{Path.DirectorySeparatorChar}{definition.Filename}");
 				bool hasAlpha;
 				byte[] bytes = ConvertRGBABufferToByteArray(image.Frames[0], out hasAlpha);
 

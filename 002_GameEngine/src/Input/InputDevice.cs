@@ -256,6 +256,7 @@ namespace GameEngine.Input
         /// </summary>
         public void Dispose()
         {
+            input?.Dispose();
         }
 
         /// <summary>

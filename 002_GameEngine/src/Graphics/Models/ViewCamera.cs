@@ -28,9 +28,9 @@ namespace GameEngine.Graphics.Models
 
         public Matrix4x4 GetViewMatrix()
         {
-            // CreateLookAt takes a target point, so Direction is used as the point looked at, not
-            // an offset from Position.
-            view = Matrix4x4.CreateLookAt(Position, Direction, Up);
+            // CreateLookAt takes a target point, so the camera looks at the point one Direction
+            // ahead of Position.
+            view = Matrix4x4.CreateLookAt(Position, Position + Direction, Up);
             return view;
         }
 
