@@ -24,12 +24,13 @@ namespace FirstPersonShooter
         static float gravity = 0.5f;
         /// <summary>
         /// The box is centred on position, so position is the middle of the body and not the feet.
+        /// It is never drawn, so it carries no texture.
         /// </summary>
         public static Box ColBox
         {
             get
             {
-                return new Box(position - size/2, position + size/2, new Texture2D(Global.graphics, 1, 1));
+                return new Box(position - size/2, position + size/2, null);
             }
         }
         public static void Initialize()
@@ -126,7 +127,7 @@ namespace FirstPersonShooter
                     velocity.Y += .5f * (float)Math.Sin(MathHelper.ToRadians(xRot + 90));
                 }
                 // In the air, keys only nudge by 0.5 per frame. The result is capped to speed, or
-                // it decays by 0.1 per frame, which keeps the direction.
+                // it decays by 0.1 per frame down to a stop, which keeps the direction.
                 float ang = (float)Math.Atan2(velocity.Y, velocity.X);
                 float dist = Vector2.Distance(new Vector2(velocity.X, velocity.Y), Vector2.Zero);
                 if (dist > speed)
@@ -136,8 +137,8 @@ namespace FirstPersonShooter
                 }
                 else
                 {
-                    velocity.X = (dist - .1f) * (float)Math.Cos(ang);
-                    velocity.Y = (dist - .1f) * (float)Math.Sin(ang);
+                    velocity.X = Math.Max(dist - .1f, 0) * (float)Math.Cos(ang);
+                    velocity.Y = Math.Max(dist - .1f, 0) * (float)Math.Sin(ang);
                 }
             }
             if (Global.KeyPress(Keys.Up))

@@ -98,9 +98,8 @@ namespace FirstPersonShooter
                 {
                     verts[i] = new VertexPositionColor(vertices[i], Color.Blue);
                 }
-                // The declaration uses the position-plus-texture layout even though verts holds
-                // position-plus-colour data.
-                vDec = new VertexDeclaration(Global.graphics, VertexPositionTexture.VertexElements);
+                // The declaration uses the position-plus-colour layout that verts holds.
+                vDec = new VertexDeclaration(Global.graphics, VertexPositionColor.VertexElements);
 
             }
         }

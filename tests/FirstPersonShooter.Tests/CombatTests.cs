@@ -5,6 +5,7 @@ using FirstPersonShooter.Logic.EnemyBehaviours;
 using FirstPersonShooter.Models;
 using FirstPersonShooter.Screen;
 using GameEngine.Input;
+using RawResources;
 using RawResources.Models.Items;
 using RawResources.Models.Levels;
 using Xunit;
@@ -194,6 +195,36 @@ public class CombatTests
             world.Update(game, 45);
             Assert.Equal(480, turret.Position.Y);
             Assert.True(world.Player.HealthStats.Health < 100);
+
+            // An enemy walking into the player stops at the player's box.
+            var walker = Enemy(game, world, EnemyTypes.Passive, new Vector3(140, 256, 1));
+            for (int i = 0; i < 20; i++)
+            {
+                walker.Force = new Vector3(-3, 0, 0);
+                walker.Position = world.State.Physics.GetNewPosition(walker, true);
+            }
+            Assert.Equal(116, walker.Position.X);
+        });
+    }
+
+    [Fact]
+    public void ABossRollingARandomHeadingMayHeadAnyWay()
+    {
+        fixture.Do(game =>
+        {
+            var world = Range(game);
+            var boss = Enemy(game, world, EnemyTypes.BigBoss, new Vector3(200, 256, 1));
+            object behaviour = typeof(Enemy).GetField("behaviour", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(boss)!;
+            FieldInfo Field(string name) => behaviour.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!;
+            MethodInfo change = behaviour.GetType().GetMethod("ChangeDirection", BindingFlags.NonPublic | BindingFlags.Instance)!;
+            var headings = new List<Vector3>();
+            for (int i = 0; i < 400; i++)
+            {
+                change.Invoke(behaviour, new object[] { boss, world.Player });
+                if (Field("movementState").GetValue(behaviour)!.ToString() == "Random") { headings.Add((Vector3)Field("moveDirection").GetValue(behaviour)!); }
+            }
+            Assert.Contains(headings, h => h.X < 0);
+            Assert.Contains(headings, h => h.Y < 0);
         });
     }
 
@@ -259,6 +290,12 @@ public class CombatTests
             Assert.Single(level.Doors);
             Assert.Equal(2, level.Teleporters.Count);
             Assert.Contains(game.LevelFactory.GetLevel(1).Teleporters, t => t.IsVictory);
+
+            // A geometry with an unknown texture is dropped alone: the ones after it still load.
+            var content = new DefaultRawContentManager(Path.Combine(AppContext.BaseDirectory, "Content"));
+            content.LevelRepository.GetContent(0).Geometry.Insert(0, new GeometryDefinition { TextureKey = -1 });
+            var untextured = new LevelFactory(content, game.TextureManager, game.SoundManager, game.PickupFactory, game.EnemyFactory).GetLevel(0);
+            Assert.Equal((level.Geometry.Count, 1, 2), (untextured.Geometry.Count, untextured.Doors.Count, untextured.Teleporters.Count));
         });
     }
 }

@@ -233,9 +233,7 @@ namespace FirstPersonShooter.Controls
 					p1 = new Vector2(graphicsDevice.ScreenWidth / 2 - 16, graphicsDevice.ScreenHeight / 2 - 16);
 					p2 = new Vector2(graphicsDevice.ScreenWidth / 2 + 16, graphicsDevice.ScreenHeight / 2 + 16);
 
-					// Corners are passed in reverse order here; GetPointsForRelativeQuad takes
-					// them as given, so the quad's winding differs from the crosshair's.
-					quad = quadHelper.MakeQuadForUIFromAbsolute(magnifierTexture, p2, p1, depth);
+					quad = quadHelper.MakeQuadForUIFromAbsolute(magnifierTexture, p1, p2, depth);
 					graphicsDevice.DrawQuadRelative(quad);
 				}
 			}

@@ -118,11 +118,10 @@ namespace FirstPersonShooter.Factories
 				}
 
 				Texture[] textures = textureManager.GetTexturesByKey(geometryDefinition.TextureKey);
-				// A geometry with no textures ends the whole loop, so it and every geometry after
-				// it are dropped, not only this one.
+				// A geometry with no textures is dropped; the geometries after it are still built.
 				if (textures.Length == 0)
 				{
-					break;
+					continue;
 				}
 
 				List<(float, float, float, float)> pointList = new List<(float, float, float, float)>();

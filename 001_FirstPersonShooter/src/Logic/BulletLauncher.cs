@@ -233,7 +233,7 @@ namespace FirstPersonShooter.Logic
         {
             // The axis is perpendicular to both the direction and world up (Z). If the direction
             // is parallel to Z, the cross product is zero and the axis is undefined.
-            Quaternion quaternion = Quaternion.CreateFromAxisAngle(Vector3.Cross(original, Vector3.UnitZ), angle);
+            Quaternion quaternion = Quaternion.CreateFromAxisAngle(Vector3.Normalize(Vector3.Cross(original, Vector3.UnitZ)), angle);
             return Vector3.Transform(original, quaternion);
         }
 

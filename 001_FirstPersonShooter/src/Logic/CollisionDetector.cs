@@ -101,9 +101,7 @@ namespace FirstPersonShooter.Logic
             //Get player cube
             if (gameState.Player != entity)
             {
-                // The player's cube is fetched here but never added to the list, so the player
-                // does not block movement in this check.
-                gameState.Player.GetCollisionCube();
+                cubes.Add(gameState.Player.GetCollisionCube());
             }
 
             //Get doors cube
@@ -194,8 +192,13 @@ namespace FirstPersonShooter.Logic
             if (shooter != gameState.Player) { potentialBulletCollisions.Add(gameState.Player); }
             
             
-            //Make it so we only detect the first one thats relevant.
-            potentialBulletCollisions = potentialBulletCollisions.OrderBy(x => Vector3.Distance(x.GetCollisionCube().Centroid, bulletStart)).ToList();
+            //Make it so we only detect the first one thats relevant: the nearest place the segment
+            //enters a box, a box it starts inside coming first.
+            potentialBulletCollisions = potentialBulletCollisions.OrderBy(x =>
+            {
+                x.GetCollisionCube().GetExactLineSegmentIntersection(bulletStart, bulletEnd, out _, out Vector3? entry);
+                return entry == null ? 0 : Vector3.Distance(entry.Value, bulletStart);
+            }).ToList();
 
             Vector3? colPoint = default;
             Vector3? normal = default;

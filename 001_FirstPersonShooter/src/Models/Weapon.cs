@@ -207,7 +207,7 @@ namespace FirstPersonShooter.Models
                 // This is true only for weapons without unlimited ammo, and only those reload.
                 bool hasInfiniteClip = !this.UnlimitedAmmo;
 
-                if (ammoAvailable > 0 && hasInfiniteClip)
+                if (ammoAvailable > 0 && hasInfiniteClip && clipDifference > 0)
                 {
                     this.WeaponState = WeaponStates.Reloading;
                     this.TicksInState = 0;

@@ -125,8 +125,8 @@ public class BigBossEnemyBehaviour : EnemyBehaviour
         }
         else if (newMovementState == MovementStates.Random)
         {
-            float x = random.NextSingle();
-            float y = random.NextSingle();
+            float x = random.NextSingle() * 2 - 1;
+            float y = random.NextSingle() * 2 - 1;
             newMoveDirection = Vector3.Normalize(new Vector3(x, y, 0));
         }
 

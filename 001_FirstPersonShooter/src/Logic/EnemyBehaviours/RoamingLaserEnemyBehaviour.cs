@@ -159,9 +159,9 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
             }
             else if (nextMovementState == MovementStates.Random)
             {
-                // NextSingle returns values in [0, 1), so both components are non-negative.
-                var x = rand.NextSingle();
-                var y = rand.NextSingle();
+                // NextSingle returns values in [0, 1), stretched to [-1, 1) for any heading.
+                var x = rand.NextSingle() * 2 - 1;
+                var y = rand.NextSingle() * 2 - 1;
                 nextMoveDirection = Vector3.Normalize(new Vector3(x, y, 0));
             }
 
