@@ -619,7 +619,7 @@ namespace FirstPersonShooter.Controls
 		}
 
 		/// <summary>
-		/// Groups quads by BatchIdentifer so each group is one draw call; groups keep first-seen
+		/// Groups quads by BatchIdentifier so each group is one draw call; groups keep first-seen
 		/// order, and quads keep their order within a group.
 		/// </summary>
 		private IList<Quads> BatchQuads(IList<Quad> quads)
@@ -632,9 +632,9 @@ namespace FirstPersonShooter.Controls
 			{
 				var quad = quads[i];
 
-				if (batchesCache.ContainsKey(quad.BatchIdentifer) == true)
+				if (batchesCache.ContainsKey(quad.BatchIdentifier) == true)
 				{
-					batchesCache[quad.BatchIdentifer].Add(quad);
+					batchesCache[quad.BatchIdentifier].Add(quad);
 				}
 				else
 				{
@@ -642,7 +642,7 @@ namespace FirstPersonShooter.Controls
 					batch.Add(quad);
 
 					batches.Add(batch);
-					batchesCache.Add(quad.BatchIdentifer, batch);
+					batchesCache.Add(quad.BatchIdentifier, batch);
 				}
 			}
 

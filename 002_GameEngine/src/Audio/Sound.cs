@@ -79,7 +79,7 @@ namespace GameEngine.Audio
             {
                 uint source = sources[i];
                 al.GetSourceProperty(source, GetSourceInteger.SourceState, out int state);
-                if (state == 0x1012)
+                if (state == (int)SourceState.Playing)
                 {
                     return true;
                 }

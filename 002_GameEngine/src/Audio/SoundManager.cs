@@ -106,7 +106,7 @@ namespace GameEngine.Audio
                 return rawData;
             }
 
-            int fileLength = reader.ReadInt32(); // Don't need
+            reader.ReadInt32(); // The file length is not needed
 
             rawData.Format = new string(reader.ReadChars(4));
             if (rawData.Format != "WAVE")

@@ -195,13 +195,13 @@ namespace GameEngine.Input
                 {
                     // A stick must be more than 0.3 off centre to count as a move; negative axis 1
                     // is up.
-                    float box = 0.3f;
+                    float threshold = 0.3f;
 
                     // Get the left thumbstick's direction
-                    state.Up = SetTrue(state.Up, stick.Axes[1].Position < -box);
-                    state.Down = SetTrue(state.Down, stick.Axes[1].Position > box);
-                    state.StrafeLeft = SetTrue(state.StrafeLeft, stick.Axes[0].Position < -box);
-                    state.StrafeRight = SetTrue(state.StrafeRight, stick.Axes[0].Position > box);
+                    state.Up = SetTrue(state.Up, stick.Axes[1].Position < -threshold);
+                    state.Down = SetTrue(state.Down, stick.Axes[1].Position > threshold);
+                    state.StrafeLeft = SetTrue(state.StrafeLeft, stick.Axes[0].Position < -threshold);
+                    state.StrafeRight = SetTrue(state.StrafeRight, stick.Axes[0].Position > threshold);
 
                     // Get the right thumbstick's direction
                     if (state.MouseMovement.Length() == 0)

@@ -54,7 +54,7 @@ namespace GameEngine.Support
             foreach (string name in times.Keys)
             {
                 // Each name's share of the total, so 4 ms of a 16 ms frame shows as 25.0.
-                double percentage = (double)(times[name]) / total * 100;
+                double percentage = times[name] / total * 100;
                 Console.WriteLine(name + " : " + percentage.ToString("#,##0.0"));
             }
             Console.WriteLine("-----<");

@@ -21,7 +21,7 @@ namespace GameEngine.Graphics.Models
         public bool UsesLighting { get; private set; }
         public IList<Light> Lights { get; private set; }
         public Vector3[] Points { get; private set; }
-        public string BatchIdentifer { get; private set; }
+        public string BatchIdentifier { get; private set; }
         public float Priority { get; set; }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace GameEngine.Graphics.Models
             ColorMask = GenerateColorMask();
             Centroid = CalculateCentroid(Points[0], Points[1], Points[2], Points[3]);
 
-            BatchIdentifer = CreateBatchIdentifer();
+            BatchIdentifier = CreateBatchIdentifier();
             Priority = 1.0f;
 
             ticksToUpdate = 0;
@@ -196,10 +196,10 @@ namespace GameEngine.Graphics.Models
 
             // Left and right, and top and bottom, swap here against the unsized case: with a cell
             // start of 32, points at 40 and 48 give r 0.25 and l 0.5.
-            r = (float)minRelativeX / (float)chunkSize;
-            t = (float)minRelativeY / (float)chunkSize;
-            l = (float)maxRelativeX / (float)chunkSize;
-            b = (float)maxRelativeY / (float)chunkSize;
+            r = (float)minRelativeX / chunkSize;
+            t = (float)minRelativeY / chunkSize;
+            l = (float)maxRelativeX / chunkSize;
+            b = (float)maxRelativeY / chunkSize;
 
             return new float[]
             {
@@ -265,7 +265,7 @@ namespace GameEngine.Graphics.Models
         /// identifier. The hash bytes are read back as UTF-8 text, so the string is only usable for
         /// equality, not display.
         /// </summary>
-        private string CreateBatchIdentifer()
+        private string CreateBatchIdentifier()
         {
             string stringToHash = Texture.Key.ToString() + "|" + UsesLighting.ToString() + "|" + Lights.Count.ToString() + "|";
             for (int i = 0; i < Lights.Count; i++)

@@ -49,7 +49,7 @@ namespace GameEngine.Graphics.Models
             }
 
             // yResolution of zero gives an infinite aspect ratio.
-            float aspectRatio = (float)xResolution / (float)yResolution;
+            float aspectRatio = (float)xResolution / yResolution;
             float fovInRad = (fieldOfView / 180f) * (MathF.PI);
 
             projection = Matrix4x4.CreatePerspectiveFieldOfView(fovInRad, aspectRatio, 1f, 10000f);
