@@ -80,8 +80,8 @@ namespace FirstPersonShooter.Controls
 			var size = 24;
 
 			var text = this.GameState.NodeReader.Text;
-			int readerWidth = 200;
-			int readerHeight = 300;
+			int readerHeight = 200;
+			int readerWidth = 300;
 			int tolerance = 25;
 
 			var border = textureManager.GetTextureByName("graphics/ui/hud-background.png");
@@ -91,8 +91,8 @@ namespace FirstPersonShooter.Controls
 			{
 				// The border spans 2*(300+25)=650 px across and 2*(200+25)=450 px down, centred on
 				// the screen.
-				var p1 = new Vector2(graphicsDevice.ScreenWidth / 2 - readerHeight - tolerance, graphicsDevice.ScreenHeight / 2 - readerWidth - tolerance);
-				var p2 = new Vector2(graphicsDevice.ScreenWidth / 2 + readerHeight + tolerance, graphicsDevice.ScreenHeight / 2 + readerWidth + tolerance);
+				var p1 = new Vector2(graphicsDevice.ScreenWidth / 2 - readerWidth - tolerance, graphicsDevice.ScreenHeight / 2 - readerHeight - tolerance);
+				var p2 = new Vector2(graphicsDevice.ScreenWidth / 2 + readerWidth + tolerance, graphicsDevice.ScreenHeight / 2 + readerHeight + tolerance);
 
 				// Smaller depth than the HUD (0.0001) so the reading box draws over the HUD, and
 				// the text (0.000001) over the box.
@@ -106,7 +106,7 @@ namespace FirstPersonShooter.Controls
 			{
 				// Text is placed near the lower edge of the box: its bottom sits half the
 				// tolerance inside the border.
-				var p1 = new Vector2(graphicsDevice.ScreenWidth / 2 - readerHeight, graphicsDevice.ScreenHeight / 2 + readerWidth - (tolerance / 2) - textTexture.Height);
+				var p1 = new Vector2(graphicsDevice.ScreenWidth / 2 - readerWidth, graphicsDevice.ScreenHeight / 2 + readerHeight - (tolerance / 2) - textTexture.Height);
 				var p2 = p1 + new Vector2(textTexture.Width, textTexture.Height);
 
 				float depth = 0.000001f;
@@ -156,9 +156,9 @@ namespace FirstPersonShooter.Controls
 
 				if (flashTexture != null)
 				{
-					var (muzzelP1, muzzelP2) = weapon.GetMuzzleFlashDrawRect();
+					var (muzzleP1, muzzleP2) = weapon.GetMuzzleFlashDrawRect();
 
-					var quad = quadHelper.MakeQuadForUIFromRelative(flashTexture, muzzelP1, muzzelP2, 0.1f);
+					var quad = quadHelper.MakeQuadForUIFromRelative(flashTexture, muzzleP1, muzzleP2, 0.1f);
 					graphicsDevice.DrawQuadRelative(quad);
 				}
 			}
@@ -219,7 +219,7 @@ namespace FirstPersonShooter.Controls
 			string font = "kongtext";
 			string text;
 			Vector2 p1, p2;
-			int pX, pY;
+			int leftX, rightX;
 
 			//CENTER HUD
 			if (player.IsTextAvailableToRead == true)
@@ -285,12 +285,12 @@ namespace FirstPersonShooter.Controls
 				text = $"{weapon.CurrentAmmo}/{player.Inventory.GetAmmo(weapon.AmmoTypeKey)}";
 				texture = fontRenderer.RenderString(font, text, size, 192, 192, 192);
 
-				pX = graphicsDevice.ScreenWidth - texture.Width;
+				leftX = graphicsDevice.ScreenWidth - texture.Width;
 				// The right edge uses ScreenWidth, so the ammo box ends at the right screen edge.
-				pY = graphicsDevice.ScreenWidth;
+				rightX = graphicsDevice.ScreenWidth;
 
-				p1 = new Vector2(pX, 0);
-				p2 = new Vector2(pY, texture.Height);
+				p1 = new Vector2(leftX, 0);
+				p2 = new Vector2(rightX, texture.Height);
 
 				quad = quadHelper.MakeQuadForUIFromAbsolute(border, p1, p2, depth);
 				graphicsDevice.DrawQuadRelative(quad);
@@ -301,14 +301,14 @@ namespace FirstPersonShooter.Controls
 
 			// The centre bar holds one cell per inventory entry, plus one shared cell when any key
 			// is held.
-			var similarItems = player.Inventory.GetInventoryCount();
+			var itemCount = player.Inventory.GetInventoryCount();
 
 			if (player.Inventory.HasKeys() == true)
 			{
-				similarItems++;
+				itemCount++;
 			}
 
-			var itemsWidth = similarItems * size;
+			var itemsWidth = itemCount * size;
 			// Example: 5 cells at 24 px is 120 px, so on a 1280 px screen the bar starts at
 			// x=640-60=580.
 			var startX = (graphicsDevice.ScreenWidth / 2) - (itemsWidth / 2);
@@ -424,15 +424,15 @@ namespace FirstPersonShooter.Controls
 			// A full turn (2π) gives modifier 1 and a shift of 2 relative units, one whole screen
 			// width; e.g. yaw π shifts by 1.
 			var modifier = playerViewAngle / (MathF.PI * 2);
-			var modifierh = modifier * 2;
+			var shift = modifier * 2;
 
-			var p1 = new Vector2(-1f + modifierh, 1f);
-			var p2 = new Vector2(1f + modifierh, -1f);
+			var p1 = new Vector2(-1f + shift, 1f);
+			var p2 = new Vector2(1f + shift, -1f);
 
 			quads.Add(quadHelper.MakeQuadForUIFromRelative(skyBoxTexture, p1, p2, depth));
 
-			p1 = new Vector2(-1f + modifierh - 2, 1f);
-			p2 = new Vector2(1f + modifierh - 2, -1f);
+			p1 = new Vector2(-1f + shift - 2, 1f);
+			p2 = new Vector2(1f + shift - 2, -1f);
 
 			quads.Add(quadHelper.MakeQuadForUIFromRelative(skyBoxTexture, p1, p2, depth));
 
@@ -671,10 +671,10 @@ namespace FirstPersonShooter.Controls
 			var sdx = size * 0.33f * MathF.Sin(playerViewAngle);
 			var sdy = size * 0.33f * MathF.Cos(playerViewAngle);
 
-			var leftSpriteX = (float)pickup.Position.X - sdx;
-			var rightSpriteX = (float)pickup.Position.X + sdx;
-			var leftSpriteY = (float)pickup.Position.Y - sdy;
-			var rightSpriteY = (float)pickup.Position.Y + sdy;
+			var leftSpriteX = pickup.Position.X - sdx;
+			var rightSpriteX = pickup.Position.X + sdx;
+			var leftSpriteY = pickup.Position.Y - sdy;
+			var rightSpriteY = pickup.Position.Y + sdy;
 
 			return new Quad(
 				new List<Vector3>()
@@ -701,10 +701,10 @@ namespace FirstPersonShooter.Controls
 			var sdx = bullet.Size * 0.33f * MathF.Sin(playerViewAngle); //sprite depth x, stretch on the depth axis x
 			var sdy = bullet.Size * 0.33f * MathF.Cos(playerViewAngle);
 
-			var leftSpriteX = (float)bullet.Position.X - sdx;
-			var rightSpriteX = (float)bullet.Position.X + sdx;
-			var leftSpriteY = (float)bullet.Position.Y - sdy;
-			var rightSpriteY = (float)bullet.Position.Y + sdy;
+			var leftSpriteX = bullet.Position.X - sdx;
+			var rightSpriteX = bullet.Position.X + sdx;
+			var leftSpriteY = bullet.Position.Y - sdy;
+			var rightSpriteY = bullet.Position.Y + sdy;
 
 			var quad = new Quad(
 				new List<Vector3>()
@@ -728,10 +728,10 @@ namespace FirstPersonShooter.Controls
 				{
 					var trailPoint = bullet.TrailPoints[i];
 
-					leftSpriteX = (float)trailPoint.X - sdx;
-					rightSpriteX = (float)trailPoint.X + sdx;
-					leftSpriteY = (float)trailPoint.Y - sdy;
-					rightSpriteY = (float)trailPoint.Y + sdy;
+					leftSpriteX = trailPoint.X - sdx;
+					rightSpriteX = trailPoint.X + sdx;
+					leftSpriteY = trailPoint.Y - sdy;
+					rightSpriteY = trailPoint.Y + sdy;
 
 					quad = new Quad(
 						new List<Vector3>()
@@ -763,10 +763,10 @@ namespace FirstPersonShooter.Controls
 			var sdx = width * MathF.Sin(playerViewAngle); //sprite depth x, stretch on the depth axis x
 			var sdy = width * MathF.Cos(playerViewAngle);
 
-			var leftSpriteX = (float)enemy.Position.X - sdx;
-			var rightSpriteX = (float)enemy.Position.X + sdx;
-			var leftSpriteY = (float)enemy.Position.Y - sdy;
-			var rightSpriteY = (float)enemy.Position.Y + sdy;
+			var leftSpriteX = enemy.Position.X - sdx;
+			var rightSpriteX = enemy.Position.X + sdx;
+			var leftSpriteY = enemy.Position.Y - sdy;
+			var rightSpriteY = enemy.Position.Y + sdy;
 
 			return new Quad(
 				new List<Vector3>()
@@ -795,10 +795,10 @@ namespace FirstPersonShooter.Controls
 			var sdx = width * MathF.Sin(playerViewAngle); //sprite depth x, stretch on the depth axis x
 			var sdy = width * MathF.Cos(playerViewAngle);
 
-			var leftSpriteX = (float)effect.Position.X - sdx;
-			var rightSpriteX = (float)effect.Position.X + sdx;
-			var leftSpriteY = (float)effect.Position.Y - sdy;
-			var rightSpriteY = (float)effect.Position.Y + sdy;
+			var leftSpriteX = effect.Position.X - sdx;
+			var rightSpriteX = effect.Position.X + sdx;
+			var leftSpriteY = effect.Position.Y - sdy;
+			var rightSpriteY = effect.Position.Y + sdy;
 
 			return new Quad(
 				new List<Vector3>()

@@ -47,11 +47,11 @@ namespace FirstPersonShooter.Factories
                 // "0#" pads to two digits, so frame 1 becomes "poof 01.png" and frame 10 becomes
                 // "poof 10.png".
                 var number = i.ToString("0#");
-                var poofTexture = textureManager.GetTextureByName("graphics/effects/" + name + " " + number + ".png");
+                var texture = textureManager.GetTextureByName("graphics/effects/" + name + " " + number + ".png");
                 // Missing frames are skipped, so the array may be shorter than the frame count, or
                 // empty.
-                if (poofTexture != null)
-                    result.Add(poofTexture);
+                if (texture != null)
+                    result.Add(texture);
             }
 
             return result.ToArray();

@@ -20,7 +20,7 @@ namespace FirstPersonShooter.Factories
 
 		public static Vector4 ConvertFromPositionDefinition(Vector4 raw)
 		{
-			return new Vector4(raw.X, raw.Y, raw.Z * 1.0f, raw.W);
+			return new Vector4(raw.X, raw.Y, raw.Z, raw.W);
 		}
 	}
 }

@@ -245,8 +245,8 @@ namespace FirstPersonShooter.Logic
         private Vector3 RotateLeftRight(Vector3 original, float angle)
         {
             // Rotates around world Z, so this is a yaw change regardless of pitch.
-            Quaternion quaterion = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, angle);
-            return Vector3.Transform(original, quaterion);
+            Quaternion quaternion = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, angle);
+            return Vector3.Transform(original, quaternion);
         }
     }
 }

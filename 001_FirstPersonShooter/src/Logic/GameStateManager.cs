@@ -180,22 +180,22 @@ namespace FirstPersonShooter.Logic
 
             foreach(var weapon in player.Inventory.Weapons.Values)
             {
-                var weaponPlacement = new WeaponAmount()
+                var weaponAmount = new WeaponAmount()
                 {
                     WeaponKey = weapon.Key,
                     CurrentAmmo = weapon.CurrentAmmo,
                 };
-                result.PlayerPlacement.Weapons.Add(weaponPlacement);
+                result.PlayerPlacement.Weapons.Add(weaponAmount);
             }
 
             foreach(var ammo in player.Inventory.AmmoBag.Values)
             {
-                var ammoType = new AmmoBagAmount()
+                var ammoAmount = new AmmoBagAmount()
                 {
                     AmmoTypeKey = ammo.Key,
                     Amount = ammo.Amount
                 };
-                result.PlayerPlacement.AmmoAmounts.Add(ammoType);
+                result.PlayerPlacement.AmmoAmounts.Add(ammoAmount);
             }
             return result;
         }

@@ -67,7 +67,7 @@ namespace FirstPersonShooter.Models
         {
             // This step is pi/32, so a full turn takes 64 updates. Wrapping the angle past 2 pi
             // keeps the float from growing without bound.
-            this.ViewAngle += 0.0981747704246816f;
+            this.ViewAngle += MathF.PI / 32;
             if(this.ViewAngle > (2 * Math.PI))
             {
                 this.ViewAngle -= (float)(2 * Math.PI);

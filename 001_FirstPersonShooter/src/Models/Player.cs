@@ -178,15 +178,12 @@ namespace FirstPersonShooter.Models
 
         private void UseEnvironment(MyGame game, GameState gameState)
         {
-            int lookIndex = 0;
-
             Vector3 searchPosition = GetSearchPosition();
 
             Cube collisionCube = GetCollisionCubeAtPosition(searchPosition);
 
             DoorOpener doorOpener = new DoorOpener(game, gameState);
-            // lookIndex is always 0 here, so the door attempt always runs.
-            bool successful = (lookIndex != 0 || doorOpener.AttemptToUseDoor(this.Inventory, collisionCube));
+            bool successful = doorOpener.AttemptToUseDoor(this.Inventory, collisionCube);
 
             TextPointReader textPointReader = new TextPointReader(gameState);
             // Text is tried only when the door attempt fails; a grunt plays when neither succeeds.
@@ -351,7 +348,7 @@ namespace FirstPersonShooter.Models
             {
                 this.jumpTicker++;
                 // 0 to 1
-                float jumpPosition = (float)this.jumpTicker / (float)JUMP_TICKER_MAX;
+                float jumpPosition = (float)this.jumpTicker / JUMP_TICKER_MAX;
 
                 float scalar = 0.15f;
                 float maxForce = 4.5f;
@@ -404,7 +401,7 @@ namespace FirstPersonShooter.Models
         /// </summary>
         public Vector3[] GetViewPlane()
         {
-            Vector3[] viewPLane = { 
+            Vector3[] viewPlane = { 
                 new Vector3(), new Vector3(), new Vector3()
             };
 
@@ -424,7 +421,7 @@ namespace FirstPersonShooter.Models
             y = this.Position.Y + yAdjustment + ((MathF.Sin(this.YawAngle)) * distance);
             z = this.Position.Z;
 
-            viewPLane[0] = new Vector3(x, y, z);
+            viewPlane[0] = new Vector3(x, y, z);
 
             viewPlaneAngle = MathExtensions.FixYawAngle(this.YawAngle - (MathF.PI / 2));
             xAdjustment = ((MathF.Cos(viewPlaneAngle)) * 5);
@@ -433,35 +430,35 @@ namespace FirstPersonShooter.Models
             y = this.Position.Y + yAdjustment + ((MathF.Sin(this.YawAngle)) * distance);
             z = this.Position.Z;
 
-            viewPLane[1] = new Vector3(x, y, z);
+            viewPlane[1] = new Vector3(x, y, z);
 
             x = this.Position.X + (-1 * MathF.Cos(this.YawAngle) * distance);
             y = this.Position.Y + ((MathF.Sin(this.YawAngle)) * distance);
             z = this.Position.Z - 5;
 
-            viewPLane[2] = new Vector3(x, y, z);
+            viewPlane[2] = new Vector3(x, y, z);
 
-            return viewPLane;
+            return viewPlane;
         }
 
         public Vector3 GetShootingOrigin()
         {
             // The forward distance is sqrt(2*8*8) + 8 + 1, about 20.3, which clears the box
             // diagonal so shots start outside the player.
-            float forwardAmount = this.halfWidth * this.halfWidth;
+            float halfWidthSquared = this.halfWidth * this.halfWidth;
 
-            float y = MathF.Sqrt(forwardAmount + forwardAmount) + this.halfWidth + 1;
+            float forwardDistance = MathF.Sqrt(halfWidthSquared + halfWidthSquared) + this.halfWidth + 1;
 
             float x = this.Position.X;
-            float z = this.Position.Y;
+            float y = this.Position.Y;
             // The muzzle height is 99% of Height above the feet.
-            float h = this.Position.Z - this.Height * 9.9f / 10.0f;
+            float z = this.Position.Z - this.Height * 9.9f / 10.0f;
 
-            Vector3 origin = new Vector3(x, z, h);
+            Vector3 origin = new Vector3(x, y, z);
 
             Vector3 direction = GetShootingDirection();
 
-            return origin + (direction * y);
+            return origin + (direction * forwardDistance);
         }
 
         public Vector3 GetShootingDirection()
@@ -483,7 +480,7 @@ namespace FirstPersonShooter.Models
         {
             // Protection scales with the missing armor: at full armor nothing is reduced, and at 0
             // armor the full damage reaches health.
-            float armorRatio = 1 - ((float)this.HealthStats.Armor / (float)this.HealthStats.MaxArmor);
+            float armorRatio = 1 - ((float)this.HealthStats.Armor / this.HealthStats.MaxArmor);
             int armorConsumed = 0;
 
             if(this.HealthStats.Armor > 0)
@@ -498,7 +495,7 @@ namespace FirstPersonShooter.Models
             }
 
             // Truncated toward zero; armor loss equals the damage, capped at the current armor.
-            int healthLost = (int)((float)damage * armorRatio);
+            int healthLost = (int)(damage * armorRatio);
 
             this.HealthStats.AddArmor(-1 * armorConsumed);
             this.HealthStats.AddHealth(-1 * healthLost);

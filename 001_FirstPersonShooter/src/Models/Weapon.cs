@@ -204,10 +204,10 @@ namespace FirstPersonShooter.Models
             {
                 int ammoAvailable = player.Inventory.GetAmmo(this.AmmoTypeKey);
                 int clipDifference = this.AmmoPerClip - this.CurrentAmmo;
-                // This is true only for weapons without unlimited ammo, and only those reload.
-                bool hasInfiniteClip = !this.UnlimitedAmmo;
+                // Only weapons without unlimited ammo reload.
+                bool hasLimitedAmmo = !this.UnlimitedAmmo;
 
-                if (ammoAvailable > 0 && hasInfiniteClip && clipDifference > 0)
+                if (ammoAvailable > 0 && hasLimitedAmmo && clipDifference > 0)
                 {
                     this.WeaponState = WeaponStates.Reloading;
                     this.TicksInState = 0;

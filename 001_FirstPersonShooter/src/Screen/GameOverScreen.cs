@@ -35,8 +35,8 @@ namespace FirstPersonShooter.Screen
             var screenHeight = this.game.GraphicsDevice.ScreenHeight;
             var center = screenWidth / 2;
 
-            var menuHeight = 180;
-            var menuPadding = 48;
+            var buttonWidth = 180;
+            var buttonHeight = 48;
 
             int x = 0;
             int y = 0;
@@ -90,12 +90,11 @@ namespace FirstPersonShooter.Screen
             // heights, so changing font sizes moves it too.
             var buttonY = screenHeight - 96 - titleCenterText.Height - 32 - deathCenterText.Height - 96;
 
-            // menuHeight is used here as the button width, so the button is 180 wide and centred,
-            // and 48 tall.
-            x = center - (menuHeight / 2);
+            // The button is 180 wide and centred, and 48 tall.
+            x = center - (buttonWidth / 2);
             y = buttonY;
-            x2 = center + (menuHeight / 2);
-            y2 = y - menuPadding;
+            x2 = center + (buttonWidth / 2);
+            y2 = y - buttonHeight;
             var mainMenu = new ButtonControl(
                 game,
                 "Main Menu",

@@ -60,8 +60,8 @@ namespace FirstPersonShooter.Screen
             var screenHeight = this.game.GraphicsDevice.ScreenHeight;
             var center = screenWidth / 2;
 
-            var menuHeight = 180;
-            var menuPadding = 48;
+            var buttonWidth = 180;
+            var buttonHeight = 48;
 
             int x = 0;
             int y = 0;
@@ -112,10 +112,10 @@ namespace FirstPersonShooter.Screen
             this.controls.Add(this.rollingTextLabel);
 
             // The Start button is 180 by 48, set in from the bottom-right corner by 32 pixels.
-            x = screenWidth - menuHeight - 32;
-            y = menuPadding + 32;
+            x = screenWidth - buttonWidth - 32;
+            y = buttonHeight + 32;
             x2 = screenWidth - 32;
-            y2 = y - menuPadding;
+            y2 = y - buttonHeight;
             var startNewGame = new ButtonControl(
                 game,
                 "Start",

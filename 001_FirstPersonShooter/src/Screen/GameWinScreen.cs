@@ -58,8 +58,8 @@ namespace FirstPersonShooter.Screen
             var screenHeight = this.game.GraphicsDevice.ScreenHeight;
             var center = screenWidth / 2;
 
-            var menuHeight = 180;
-            var menuPadding = 48;
+            var buttonWidth = 180;
+            var buttonHeight = 48;
 
             int x = 0;
             int y = 0;
@@ -110,10 +110,10 @@ namespace FirstPersonShooter.Screen
             this.controls.Add(this.rollingTextLabel);
 
             // The button is 180 by 48, in the bottom-right corner with a 32 pixel margin.
-            x = screenWidth - menuHeight - 32;
-            y = menuPadding + 32;
+            x = screenWidth - buttonWidth - 32;
+            y = buttonHeight + 32;
             x2 = screenWidth - 32;
-            y2 = y - menuPadding;
+            y2 = y - buttonHeight;
             var mainMenu = new ButtonControl(
                 game,
                 "Main Menu",

@@ -46,7 +46,7 @@ public class BigBossEnemyBehaviour : EnemyBehaviour
     {
         if (state == States.Active && IsPlayerInArea(enemy, player, PLAYER_RANGE))
         {
-            playerVisibleTicks = 0;
+            unseenPlayerTicks = 0;
         }
     }
     

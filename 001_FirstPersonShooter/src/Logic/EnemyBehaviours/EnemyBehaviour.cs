@@ -9,18 +9,18 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours;
 /// </summary>
 public abstract class EnemyBehaviour
 {
-    private readonly int MINIMUM_DISTANCE = 1024;
+    private readonly int SIGHT_RANGE = 1024;
     
     protected States state;
     protected readonly int TICKS_WITHOUT_SEEING_PLAYER = 120;
-    protected int playerVisibleTicks;
+    protected int unseenPlayerTicks;
 
     protected enum States { Inactive, Active }
 
     public EnemyBehaviour()
     {
         state = States.Inactive;
-        playerVisibleTicks = 0;
+        unseenPlayerTicks = 0;
     }
     
     public void Update(Enemy enemy, MyGame game, GameState gameState)
@@ -39,11 +39,11 @@ public abstract class EnemyBehaviour
 
             if (!CanSeePlayer(enemy, gameState))
             {
-                if (playerVisibleTicks < TICKS_WITHOUT_SEEING_PLAYER) playerVisibleTicks++;
+                if (unseenPlayerTicks < TICKS_WITHOUT_SEEING_PLAYER) unseenPlayerTicks++;
                 // After 120 updates in a row without sight, the enemy goes Inactive.
-                if (playerVisibleTicks >= TICKS_WITHOUT_SEEING_PLAYER) state = States.Inactive;
+                if (unseenPlayerTicks >= TICKS_WITHOUT_SEEING_PLAYER) state = States.Inactive;
             }
-            else playerVisibleTicks = 0;
+            else unseenPlayerTicks = 0;
         }
     }
     
@@ -70,7 +70,7 @@ public abstract class EnemyBehaviour
         Vector3 playerPoint = gameState.Player.Position - new Vector3(0, 0, gameState.Player.Height / 2);
         
         // Sight is limited to less than 1024 units, regardless of walls.
-        if (Vector3.Distance(enemyPoint, playerPoint) >= MINIMUM_DISTANCE) return false;
+        if (Vector3.Distance(enemyPoint, playerPoint) >= SIGHT_RANGE) return false;
         
         return gameState.CollisionDetector.IsPointVisible(enemyPoint, playerPoint);
     }

@@ -75,7 +75,7 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
         private void KeepAliveIfPlayerIsAround(Enemy enemy, Player player)
         {
             if (this.state == EnemyBehaviour.States.Active && this.IsPlayerInArea(enemy, player, this.PLAYER_RANGE))
-                this.playerVisibleTicks = 0;
+                this.unseenPlayerTicks = 0;
         }
 
         private void Move(Enemy enemy, Player player, GameState gameState)
@@ -87,8 +87,8 @@ namespace FirstPersonShooter.Logic.EnemyBehaviours
                 var directionToPlayer = this.GetDirectionToPlayer(enemy, player) * this.moveSpeed;
 
                 enemy.Force = directionToPlayer;
-                var posiotionUncorrected = gameState.Physics.GetNewPosition(enemy, true);
-                enemy.Position = posiotionUncorrected;
+                var positionUncorrected = gameState.Physics.GetNewPosition(enemy, true);
+                enemy.Position = positionUncorrected;
             }
         }
 
