@@ -12,7 +12,7 @@ using Xunit;
 
 namespace FirstPersonShooter.Tests;
 
-/// <summary>Jobs 8, 10, 12 and 14, and the names the game calls its libraries' members by.</summary>
+/// <summary>Weapons, doors, enemies and death, and the names the game calls its libraries' members by.</summary>
 [Collection("game")]
 public class CombatTests
 {

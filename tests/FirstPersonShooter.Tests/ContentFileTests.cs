@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FirstPersonShooter.Tests;
 
-/// <summary>Job 19: the content repositories (library calls), and the shipped Content.</summary>
+/// <summary>The content repositories (library calls), and the shipped Content.</summary>
 public class ContentFileTests : IDisposable
 {
     private static readonly string Shipped = Path.Combine(AppContext.BaseDirectory, "Content");

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace FirstPersonShooter.Tests;
 
-/// <summary>Jobs 1, 3, 4 and 20: the program's start, its window, input, drawing and text.</summary>
+/// <summary>The program's start, its window, input, drawing and text.</summary>
 [Collection("game")]
 public class EngineTests
 {

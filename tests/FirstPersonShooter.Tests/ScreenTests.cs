@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FirstPersonShooter.Tests;
 
-/// <summary>Jobs 2, 5, 15, 16 and 17: the menus, a new game, pause, save and load, and the music.</summary>
+/// <summary>The menus, a new game, pause, save and load, and the music.</summary>
 [Collection("game")]
 public class ScreenTests
 {

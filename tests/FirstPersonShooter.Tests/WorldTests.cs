@@ -5,7 +5,7 @@ using Xunit;
 
 namespace FirstPersonShooter.Tests;
 
-/// <summary>Jobs 7, 9, 11 and 13 on small levels, then the rules they rest on.</summary>
+/// <summary>Movement, pickups, notes and teleporters on small levels, then the rules they rest on.</summary>
 [Collection("game")]
 public class WorldTests
 {
