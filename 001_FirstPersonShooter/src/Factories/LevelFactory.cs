@@ -48,11 +48,9 @@ namespace FirstPersonShooter.Factories
 				return level;
 			}
 
-			Sound? sound = soundManager.GetSoundByKey(levelDefinition.AmbientSoundKey);
-			level.BackgroundMusic = sound;
+			level.BackgroundMusic = soundManager.GetSoundByKey(levelDefinition.AmbientSoundKey);
 
-			Texture? skyBox = textureManager.GetTextureByKey(levelDefinition.SkyBoxTextureKey);
-			level.SkyBoxTexture = skyBox;
+			level.SkyBoxTexture = textureManager.GetTextureByKey(levelDefinition.SkyBoxTextureKey);
 
 			// Key -1 and brightness 0 set the ambient light apart from the keyed lights in the
 			// list.
@@ -124,7 +122,6 @@ namespace FirstPersonShooter.Factories
 					continue;
 				}
 
-				List<(float, float, float, float)> pointList = new List<(float, float, float, float)>();
 				List<Quad> quadList = new List<Quad>();
 				foreach (QuadDefinition quadDefinition in geometryDefinition.Quads)
 				{
@@ -147,18 +144,6 @@ namespace FirstPersonShooter.Factories
 					}
 
 					Quad quad = new Quad(points, textures, lights, geometryDefinition.UsesLighting, true);
-
-					var pointTuple =
-						(quad.TexturePoints[0],
-						quad.TexturePoints[2],
-						quad.TexturePoints[5],
-						quad.TexturePoints[1]);
-					// Collects each distinct set of texture corner points; duplicates are kept out
-					// by tuple equality.
-					if (!pointList.Contains(pointTuple))
-					{
-						pointList.Add(pointTuple);
-					}
 					quadList.Add(quad);
 				}
 
