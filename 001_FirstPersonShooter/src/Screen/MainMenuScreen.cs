@@ -39,11 +39,11 @@ public class MainMenuScreen : IScreen
         int buttonHeight = 48;
         int buttonPadding = 20;
 
-        int labelX = 0;
-        int labelY = 0;
+        int x = 0;
+        int y = 0;
 
-        int buttonX = 0;
-        int buttonY = 0;
+        int x2 = 0;
+        int y2 = 0;
 
         float depth = 0.9f;
 
@@ -51,35 +51,35 @@ public class MainMenuScreen : IScreen
         controls.Clear();
         buttons.Clear();
 
-        labelX = 0;
+        x = 0;
         // Y grows upward here: the background spans from top-left (0, screenHeight) to
         // bottom-right (screenWidth, 0).
-        labelY = screenHeight;
-        buttonX = screenWidth;
-        buttonY = 0;
+        y = screenHeight;
+        x2 = screenWidth;
+        y2 = 0;
 
-        var titleBackgroundImage = new ImageControl(game, @"graphics/ui/title-background.png", new Vector2(labelX, labelY), new Vector2(buttonX, buttonY), depth);
+        var titleBackgroundImage = new ImageControl(game, @"graphics/ui/title-background.png", new Vector2(x, y), new Vector2(x2, y2), depth);
         controls.Add(titleBackgroundImage);
 
         depth = 0.5f;
 
         var textureTitle = game.FontRenderer.RenderString("kongtext", "INVASION", 40, 255, 255, 255);
-        labelX = centerX - textureTitle.Width / 2;
-        labelY = screenHeight - 96;
-        var gameTitle = new LabelControl(game, textureTitle, new Vector2(labelX, labelY), depth);
+        x = centerX - textureTitle.Width / 2;
+        y = screenHeight - 96;
+        var gameTitle = new LabelControl(game, textureTitle, new Vector2(x, y), depth);
         controls.Add(gameTitle);
 
         // With a 720 high screen and a 40 high title this gives 720-96-40-96-64 = 424, the top
         // edge of the first button.
         int startingY = screenHeight - 96 - textureTitle.Height - 96 - 64;
 
-        labelX = centerX - buttonWidth / 2;
-        labelY = startingY;
-        buttonX = centerX + buttonWidth / 2;
+        x = centerX - buttonWidth / 2;
+        y = startingY;
+        x2 = centerX + buttonWidth / 2;
         // Each button's first corner is its top edge and its second corner sits buttonHeight
         // lower.
-        buttonY = labelY - buttonHeight;
-        var newGameButton = new ButtonControl(game, "New Game", new Vector2(labelX, labelY), new Vector2(buttonX, buttonY), depth);
+        y2 = y - buttonHeight;
+        var newGameButton = new ButtonControl(game, "New Game", new Vector2(x, y), new Vector2(x2, y2), depth);
         newGameButton.Click += NewGame;
         controls.Add(newGameButton);
         // The order of adding to buttons is the keyboard navigation order. New Game and Exit are
@@ -89,24 +89,24 @@ public class MainMenuScreen : IScreen
         GameStateManager gsm = new GameStateManager(game);
         if (gsm.HasSaveState())
         {
-            labelX = centerX - buttonWidth / 2;
+            x = centerX - buttonWidth / 2;
             // One button plus padding below New Game: 424-48-20 = 356 in the example above.
-            labelY = startingY - buttonHeight - buttonPadding;
-            buttonX = centerX + buttonWidth / 2;
-            buttonY = labelY - buttonHeight;
-            var loadGameButton = new ButtonControl(game, "Load Game", new Vector2(labelX, labelY), new Vector2(buttonX, buttonY), depth);
+            y = startingY - buttonHeight - buttonPadding;
+            x2 = centerX + buttonWidth / 2;
+            y2 = y - buttonHeight;
+            var loadGameButton = new ButtonControl(game, "Load Game", new Vector2(x, y), new Vector2(x2, y2), depth);
             loadGameButton.Click += LoadGame;
             controls.Add(loadGameButton);
             buttons.Add(loadGameButton);
         }
 
-        labelX = centerX - buttonWidth / 2;
+        x = centerX - buttonWidth / 2;
         // Exit keeps the same place whether or not Load Game exists: 424-96-80 = 248 in the
         // example.
-        labelY = startingY - (buttonHeight * 2) - (buttonPadding * 4);
-        buttonX = centerX + buttonWidth / 2;
-        buttonY = labelY - buttonHeight;
-        var closeGameButton = new ButtonControl(game, "Exit", new Vector2(labelX, labelY), new Vector2(buttonX, buttonY), depth);
+        y = startingY - (buttonHeight * 2) - (buttonPadding * 4);
+        x2 = centerX + buttonWidth / 2;
+        y2 = y - buttonHeight;
+        var closeGameButton = new ButtonControl(game, "Exit", new Vector2(x, y), new Vector2(x2, y2), depth);
         closeGameButton.Click += CloseGame;
         controls.Add(closeGameButton);
         buttons.Add(closeGameButton);
